@@ -1,0 +1,23 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace PrineFen.Plugins.Common.LogicRules.Exceptions
+{
+  [Serializable]
+  public class RuleException : Exception
+  {
+    public RuleException(string message) : base(message)
+    {
+    }
+
+    public RuleException(string message, Exception inner) : base(message, inner)
+    {
+    }
+
+    protected RuleException(
+      SerializationInfo info, StreamingContext context)
+      : base(info, context)
+    {
+    }
+  }
+}

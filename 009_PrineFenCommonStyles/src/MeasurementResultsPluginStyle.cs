@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace PrineFen.Common.Styles
+{
+    public partial class MeasurementResultsPluginStyle : ResourceDictionary
+    {
+        public MeasurementResultsPluginStyle()
+        {
+            InitializeComponent();
+        }
+    }
+}

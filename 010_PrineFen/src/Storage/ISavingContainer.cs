@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace PrineFen.Storage
+{
+    /// <summary>
+    /// Хранилище для сохранений
+    /// </summary>
+    public interface ISavingContainer
+    {
+        string Model { get; set; }
+
+        string Version { get; set; }
+        
+        string Comment { get; set; }
+
+        List<string> GroupNames { get; }
+    }
+}

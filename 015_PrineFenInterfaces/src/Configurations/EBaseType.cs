@@ -1,0 +1,14 @@
+namespace PrineFen.Interfaces.Configurations
+{
+    public enum EBaseType : byte
+    {
+        Float,
+        Ulong,
+        Long,
+        Ushort,
+        Short,
+        Byte,
+        Char,
+        Byte64
+    }
+}

@@ -1,0 +1,9 @@
+namespace PrineFen.Interfaces
+{
+    public enum EInfoMessageType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,9 @@
+namespace PrineFen.Interfaces
+{
+    public enum EReportGeneratingState
+    {
+        Success,
+        Error,
+        Cancel
+    }
+}

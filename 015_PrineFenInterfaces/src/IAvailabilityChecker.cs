@@ -1,0 +1,7 @@
+namespace PrineFen.Interfaces
+{
+    public interface IAvailabilityChecker
+    {
+        bool Check(double version);
+    }
+}

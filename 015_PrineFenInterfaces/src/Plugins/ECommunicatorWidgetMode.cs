@@ -1,0 +1,8 @@
+namespace PrineFen.Interfaces.Plugins
+{
+    public enum ECommunicatorWidgetMode
+    {
+        Normal,
+        Debug
+    }
+}

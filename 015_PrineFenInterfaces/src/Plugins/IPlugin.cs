@@ -1,0 +1,11 @@
+namespace PrineFen.Interfaces.Plugins
+{
+    public interface IPlugin
+    {
+        /// <summary>
+        /// Название плагина 
+        /// (должна быть идентична имени .DLL файла)
+        /// </summary>
+        string Name { get; }
+    }
+}
