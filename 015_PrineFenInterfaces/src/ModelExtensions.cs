@@ -34,7 +34,7 @@ namespace PrineFen.Interfaces
         /// Получить все команды из группы параметров
         /// </summary>
         /// <param name="group">Группа параметров</param>
-        public static List<IModuleCommand> GetAllCommandsFromParameterGroup(IParameterGroup group)
+        public static List<IModuleCommand> GetAllCommandsFromParameterGroup(this IParameterGroup group)
         {
             List<IModuleCommand> commandList = new List<IModuleCommand>();
             FillCommandListFromParametersGroup(group, commandList);
@@ -55,7 +55,7 @@ namespace PrineFen.Interfaces
         /// Получить все группы из группы параметров (ВКЛЮЧАЯ ТЕКУЩУЮ группу) !!
         /// </summary>
         /// <param name="group">Группа параметров</param>
-        public static List<IParameterGroup> GetAllGroupsFromParameterGroup(IParameterGroup group)
+        public static List<IParameterGroup> GetAllGroupsFromParameterGroup(this IParameterGroup group)
         {
             List<IParameterGroup> groupList = new List<IParameterGroup> { group };
             FillParameterGroupsListFromParametersGroup(group, groupList);
@@ -75,7 +75,7 @@ namespace PrineFen.Interfaces
         /// <summary>
         /// Имеет ли групп параметров хотя бы один параметр с установленным значением.
         /// </summary>
-        public static bool HasParametersWithSetValue(IParameterGroup group)
+        public static bool HasParametersWithSetValue(this IParameterGroup group)
         {
             return group.Parameters
                .Where(param => param.Register.AccessMode == ERegisterAccessMode.ReadWrite || param.Register.AccessMode == ERegisterAccessMode.WriteOnly)
@@ -89,7 +89,7 @@ namespace PrineFen.Interfaces
         /// Получить список всех параметров, которые располагаются внутри группы (включая вложенные)
         /// </summary>
         /// <param name="group">Группа параметров</param>
-        public static List<IParameter> GetAllParametersFromParameterGroup(IParameterGroup group)
+        public static List<IParameter> GetAllParametersFromParameterGroup(this IParameterGroup group)
         {
             List<IParameter> parametersList = new List<IParameter>();
             FillParametersListFromParametersGroup(group, parametersList);
@@ -113,7 +113,7 @@ namespace PrineFen.Interfaces
         /// <param name="arPath">Путь поиска: tag-ы подгрупп, разделённые точкой</param>
         /// <param name="index">Текущая группа в пути tag-ов</param>
         /// <remarks>Корневая группа не участвует в пути поиска</remarks>
-        public static List<IParameterGroup> FindParameterGroupsByTagPath(IParameterGroup group, string[] arPath, int index)
+        public static List<IParameterGroup> FindParameterGroupsByTagPath(this IParameterGroup group, string[] arPath, int index)
         {
             if ((index >= arPath.Length) ||
                 (!string.IsNullOrEmpty(group.Tag) && group.Tag != arPath[index]))
@@ -159,7 +159,7 @@ namespace PrineFen.Interfaces
         /// <param name="arPath">Путь поиска: tag-и подгрупп, разделённые точкой</param>
         /// <param name="index">Текущая группа в пути tag-ов</param>
         /// <remarks>Корневая группа не участвует в пути поиска</remarks>
-        public static IParameterGroup FindParameterGroupByTagPath(IParameterGroup group, string[] arPath, int index)
+        public static IParameterGroup FindParameterGroupByTagPath(this IParameterGroup group, string[] arPath, int index = 0)
         {
             if ((index >= arPath.Length) ||
                 (!string.IsNullOrEmpty(group.Tag) && group.Tag != arPath[index]))
@@ -202,7 +202,7 @@ namespace PrineFen.Interfaces
         /// </summary>
         /// <param name="group">Группа параметров</param>
         /// <param name="tagsPath">Путь тегов</param>
-        public static List<object> FindAllObjectsByTag(IParameterGroup group, string tagsPath)
+        public static List<object> FindAllObjectsByTag(this IParameterGroup group, string tagsPath)
         {
             var objectList = new List<object>();
             FindAllObjectsFromParametersGroupByTag(group, objectList, tagsPath);
@@ -214,7 +214,7 @@ namespace PrineFen.Interfaces
         /// </summary>
         /// <param name="group">Группа параметров</param>
         /// <param name="tagsPath">Путь тегов</param>
-        public static bool ParameterGroupIsContainsObjectWithTag(IParameterGroup group, string tagsPath)
+        public static bool ParameterGroupIsContainsObjectWithTag(this IParameterGroup group, string tagsPath)
         {
             var objectList = new List<object>();
             FindAllObjectsFromParametersGroupByTag(group, objectList, tagsPath);
@@ -248,7 +248,7 @@ namespace PrineFen.Interfaces
         /// <param name="parameterAddress">Адрес параметра в модуле</param>        
         /// <returns>Найденный параметр</returns>
         /// <remarks>Для функции возврата найденного параметра то, что адрес в найденном параметре совпал с указанным не гарантируется</remarks>
-        public static IParameter FindParameterByTagAndAddress(IParameterGroup parameterGroup, string parameterTag, int parameterAddress)
+        public static IParameter FindParameterByTagAndAddress(this IParameterGroup parameterGroup, string parameterTag, int parameterAddress)
         {
             var foundedParameterList = GetAllParametersFromParameterGroup(parameterGroup).FindAll(x => x.Tag.ToUpper() == parameterTag.ToUpper() && x.Register.Address == parameterAddress);
             if (foundedParameterList.Count > 1)
@@ -266,7 +266,7 @@ namespace PrineFen.Interfaces
         /// <param name="parameterTagAndAddressHex">Тег параметра + адрес, записанный в шестнадцатиричном формате</param>        
         /// <returns>Найденный параметр</returns>
         /// <remarks>Для функции возврата найденого параметра то, что адрес в найденном параметре совпал с указанным не гарантируется</remarks>
-        public static IParameter FindParameterByTagAndAddress(IParameterGroup parameterGroup, string parameterTagAndAddressHex)
+        public static IParameter FindParameterByTagAndAddress(this IParameterGroup parameterGroup, string parameterTagAndAddressHex)
         {
             var foundedParameterList = GetAllParametersFromParameterGroup(parameterGroup).FindAll(x => string.Equals(GetTagAndAddressStringFromParameter(x), parameterTagAndAddressHex, StringComparison.InvariantCultureIgnoreCase));
             if (foundedParameterList.Count > 1)
@@ -281,7 +281,7 @@ namespace PrineFen.Interfaces
         /// Получить Tag + адрес в hex формате из параметра
         /// </summary>
         /// <param name="parameter">Параметр</param>
-        public static string GetTagAndAddressStringFromParameter(IParameter parameter)
+        public static string GetTagAndAddressStringFromParameter(this IParameter parameter)
         {
             return parameter.Tag + parameter.Register.Address.ToString("x2").PadLeft(4, '0').ToUpper();
         }
@@ -289,7 +289,7 @@ namespace PrineFen.Interfaces
         /// <summary>
         /// Может ли группа обрабатываться таблицей?
         /// </summary>
-        public static bool IsEnableTable(IParameterGroup parameterGroup)
+        public static bool IsEnableTable(this IParameterGroup parameterGroup)
         {
             if (parameterGroup.GuiPluginName == null ||
                 parameterGroup.GuiPluginName.ToLower() != "table" ||
