@@ -104,15 +104,15 @@ namespace PrineFen.Communicators.CommunicatorBase
 
             switch (requestType)
             {
-                case ECommunicatorRequestType.Read:
+                case ECommunicatorRequestType.OnRead:
                     suitableRegisters = allRegisters.ToList().FindAll(x => x.AccessMode == ERegisterAccessMode.ReadOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
 
-                case ECommunicatorRequestType.WriteCommand:
+                case ECommunicatorRequestType.OnWriteCommand:
                     suitableRegisters = allRegisters.ToList().FindAll(x => x.AccessMode == ERegisterAccessMode.WriteOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
 
-                case ECommunicatorRequestType.WriteConfig:
+                case ECommunicatorRequestType.OnWrite:
                     suitableRegisters = allRegisters.ToList().FindAll(x => x.AccessMode == ERegisterAccessMode.WriteOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
 
@@ -157,15 +157,15 @@ namespace PrineFen.Communicators.CommunicatorBase
                 ICommunicatorRequest request;
                 switch (requestType)
                 {
-                    case ECommunicatorRequestType.Read:
+                    case ECommunicatorRequestType.OnRead:
                         request = GetReadRequest(group.Address, group.Size);
                         break;
 
-                    case ECommunicatorRequestType.WriteConfig:
+                    case ECommunicatorRequestType.OnWrite:
                         request = GetWriteRequest(group.Address, group.Content, false);
                         break;
 
-                    case ECommunicatorRequestType.WriteCommand:
+                    case ECommunicatorRequestType.OnWriteCommand:
                         request = GetWriteRequest(group.Address, group.Content, true);
                         break;
 
@@ -368,11 +368,11 @@ namespace PrineFen.Communicators.CommunicatorBase
                             if (haveError)
                             {
                                 queueData.StateInfo.ErrorMessage = errorBuilder.ToString();
-                                queueData.StateInfo.State = ECommunicatorRequestState.Error;
+                                queueData.StateInfo.State = ECommunicatorRequestState.CompleteWithError;
                             }
                             else
                             {
-                                queueData.StateInfo.State = ECommunicatorRequestState.Completed;
+                                queueData.StateInfo.State = ECommunicatorRequestState.CompletedWithSuccess;
                             }
                         }
                     }
@@ -608,7 +608,7 @@ namespace PrineFen.Communicators.CommunicatorBase
         [Localizable(true)]
         public CommunicatorRequestCallback BeginRead(IEnumerable<IRegister> registers, ECommunicatorRequestPriority priority, Action<CommunicatorRequestCallback> readCallbackAction = null)
         {
-            var requestCallbackObject = new CommunicatorRequestCallback(ECommunicatorRequestType.Read);
+            var requestCallbackObject = new CommunicatorRequestCallback(ECommunicatorRequestType.OnRead);
 
             if (readCallbackAction != null)
             {
@@ -624,12 +624,12 @@ namespace PrineFen.Communicators.CommunicatorBase
                     logger.Error(Resources.BeginReadError);
                 }
 
-                requestCallbackObject.State = ECommunicatorRequestState.Error;
+                requestCallbackObject.State = ECommunicatorRequestState.CompleteWithError;
 
                 return requestCallbackObject;
             }
 
-            var operations = CreateOperations(registers, ECommunicatorRequestType.Read);
+            var operations = CreateOperations(registers, ECommunicatorRequestType.OnRead);
 
             synchPriorityTaskQueue.Enqueue(new CommunicatorQueueTask(operations, requestCallbackObject, priority));
 
@@ -649,7 +649,7 @@ namespace PrineFen.Communicators.CommunicatorBase
         public CommunicatorRequestCallback BeginWrite(IEnumerable<IRegister> registers, ECommunicatorRequestPriority priority, bool isCommand = false,
             Action<CommunicatorRequestCallback> writeStateChanged = null)
         {
-            var requestType = isCommand ? ECommunicatorRequestType.WriteCommand : ECommunicatorRequestType.WriteConfig;
+            var requestType = isCommand ? ECommunicatorRequestType.OnWriteCommand : ECommunicatorRequestType.OnWrite;
             var requestCallbackObject = new CommunicatorRequestCallback(requestType);
 
             if (writeStateChanged != null)
@@ -666,7 +666,7 @@ namespace PrineFen.Communicators.CommunicatorBase
                     logger.Error(Resources.BeginWriteError);
                 }
 
-                requestCallbackObject.State = ECommunicatorRequestState.Error;
+                requestCallbackObject.State = ECommunicatorRequestState.CompleteWithError;
 
                 return requestCallbackObject;
             }
@@ -693,7 +693,7 @@ namespace PrineFen.Communicators.CommunicatorBase
 
                 BeginRead(registers, ECommunicatorRequestPriority.High, f =>
                 {
-                    if (f.State != ECommunicatorRequestState.Completed && f.State != ECommunicatorRequestState.Error)
+                    if (f.State != ECommunicatorRequestState.CompletedWithSuccess && f.State != ECommunicatorRequestState.CompleteWithError)
                     {
                         return;
                     }
@@ -724,7 +724,7 @@ namespace PrineFen.Communicators.CommunicatorBase
 
             BeginWrite(registers, ECommunicatorRequestPriority.Low, isCommand, f =>
             {
-                if (f.State != ECommunicatorRequestState.Completed && f.State != ECommunicatorRequestState.Error)
+                if (f.State != ECommunicatorRequestState.CompletedWithSuccess && f.State != ECommunicatorRequestState.CompleteWithError)
                 {
                     return;
                 }
