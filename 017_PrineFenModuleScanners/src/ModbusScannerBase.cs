@@ -130,7 +130,7 @@ namespace PrineFen.ModuleScanners
         /// </summary>
         public void BeginScan(Action<ScanningState> callbackState)
         {
-            var state = new ScanningState(callbackState) { State = EScanState.InProgress };
+            var state = new ScanningState(callbackState) { State = EScanState.InProcess };
             Task.Factory.StartNew(() => Scanning(state));
         }
 
@@ -162,7 +162,7 @@ namespace PrineFen.ModuleScanners
                 catch (Exception ex)
                 {
                     callbackState.ErrorMessage = ex.Message;
-                    callbackState.State = EScanState.Failed;
+                    callbackState.State = EScanState.IsError;
                     return;
                 }
 
@@ -171,7 +171,7 @@ namespace PrineFen.ModuleScanners
                     if (CheckStop?.Invoke() == false)
                     {
                         serialPortController.Close();
-                        callbackState.State = EScanState.Aborted;
+                        callbackState.State = EScanState.IsCanceled;
                         return;
                     }
 
@@ -179,7 +179,7 @@ namespace PrineFen.ModuleScanners
                     {
                         serialPortController.Close();
                         //если попросили остановить, то "Abort"
-                        callbackState.State = EScanState.Aborted;
+                        callbackState.State = EScanState.IsCanceled;
                         return;
                     }
 
@@ -194,7 +194,7 @@ namespace PrineFen.ModuleScanners
                     if (!serialPortController.IsConnected)
                     {
                         serialPortController.Close();
-                        callbackState.State = EScanState.Aborted;
+                        callbackState.State = EScanState.IsCanceled;
                         return;
                     }
 
@@ -213,7 +213,7 @@ namespace PrineFen.ModuleScanners
                     callbackState.Progress = 100.0 / 255 * testAddress;
                 }
 
-                callbackState.State = EScanState.Finished;
+                callbackState.State = EScanState.IsSuccess;
                 serialPortController.Close();
             }
         }
