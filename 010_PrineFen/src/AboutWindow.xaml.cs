@@ -40,12 +40,12 @@ namespace PrineFen
 
         private void Manual_Button_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(string.Format("{0}{1}Manual.pdf", Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory), Path.DirectorySeparatorChar));
+            Process.Start(new ProcessStartInfo(string.Format("{0}{1}Manual.pdf", Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory), Path.DirectorySeparatorChar)) { UseShellExecute = true });
         }
 
         private void EMail_OnNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(e.Uri.AbsoluteUri);
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
     }

@@ -8,7 +8,6 @@ using PrineFen.Communicators;
 using PrineFen.Communicators.CommunicatorBase;
 using PrineFen.Interfaces;
 using PrineFen.Interfaces.Configurations;
-using PrineFen.Interfaces.ModuleScanners;
 using PrineFen.Storage;
 using PrineFen.View.Tabs;
 using PrineFen.ViewModel;

@@ -36,7 +36,7 @@ namespace PrineFen.DefaultPlugins
 
         private bool isSelected;
 
-        public DefaultNodeEditorViewModel(IParameterGroup parameterGroup, Action<ISimpleCommand> addCommandAction, ModuleLayoutViewModel configurationViewModel, DefaultNodeEditorViewModel parentParameterGroupViewModel)
+        public DefaultNodeEditorViewModel(IParameterGroup parameterGroup, Action<ISimpleCommand> addCommandAction, ModuleLayoutViewModel configurationViewModel, DefaultNodeEditorViewModel parentParameterGroupViewModel = null)
         {
             isSelected = false;
             ParentParameterGroupViewModel = parentParameterGroupViewModel;
@@ -267,12 +267,12 @@ namespace PrineFen.DefaultPlugins
             List<ClipboardParameterGroupData> parameterGroupDatasList;
             if (withChild)
             {
-                var allParameters = ParameterGroup.GetAllParametersFromParameterGroup().FindAll(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.READ_ONLY);
+                var allParameters = ParameterGroup.GetAllParametersFromParameterGroup().FindAll(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.ReadOnly);
                 parameterGroupDatasList = allParameters.Select(param => new ClipboardParameterGroupData {DataTypeInfo = $"{param.DataType}", Value = param.CurrentValue }).ToList();
             }
             else
             {
-                var parameters = ParameterGroup.Parameters.Where(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.READ_ONLY);
+                var parameters = ParameterGroup.Parameters.Where(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.ReadOnly);
                 parameterGroupDatasList = parameters.Select(param => new ClipboardParameterGroupData { DataTypeInfo = $"{param.DataType}", Value = param.CurrentValue }).ToList();
             }
 

@@ -39,7 +39,7 @@ namespace PrineFen.DefaultPlugins
                 catch (System.Exception e)
                 {
                     Locator.VisualController.ShowInfoMessage(new InfoMessageData(e.Message,
-                        EInfoMessageType.Warning, EDelayType.Manual));
+                        EInfoMessageType.Warning, EDelayType.Long));
                 }
             }
         }

@@ -184,11 +184,11 @@ namespace PrineFen.DefaultPlugins
                 }
                     break;
 
-                case ETableView.AsColumns:
+                case ETableView.ParamatersAsColumns:
                     BuildParametersAsColumnsView();
                     break;
 
-                case ETableView.AsRows:
+                case ETableView.NodesAsColumns:
                 {
                     if (defaultNodeEditorViewModel.ParameterGroup.SplitColumnsNumber.HasValue)
                     {
@@ -202,10 +202,10 @@ namespace PrineFen.DefaultPlugins
                                 case ESplitColumnsView.Auto:
                                     return defaultNodeEditorViewModel.ParameterGroupViewModels.Count <= MaxSplitColumnsCount;
 
-                                case ESplitColumnsView.AsRows:
+                                case ESplitColumnsView.AsNodes:
                                     return true;
 
-                                case ESplitColumnsView.AsColumns:
+                                case ESplitColumnsView.AsComboBox:
                                     return false;
 
                                 default:

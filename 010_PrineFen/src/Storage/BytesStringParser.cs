@@ -34,16 +34,16 @@ namespace PrineFen.Storage
                     // "0100" on a little-endian machine.
                     bytes = BitConverter.GetBytes(Convert.ToSingle(value));
                     break;
-                case EBaseType.ULong:
+                case EBaseType.Ulong:
                     bytes = BitConverter.GetBytes(Convert.ToUInt32(value));
                     break;
                 case EBaseType.Long:
                     bytes = BitConverter.GetBytes(Convert.ToInt32(value));
                     break;
-                case EBaseType.UInt:
+                case EBaseType.Ushort:
                     bytes = BitConverter.GetBytes(Convert.ToUInt16(value));
                     break;
-                case EBaseType.Int:
+                case EBaseType.Short:
                     bytes = BitConverter.GetBytes(Convert.ToInt16(value));
                     break;
                 case EBaseType.Byte:
@@ -58,7 +58,7 @@ namespace PrineFen.Storage
                         bytes = new [] {Convert.ToByte(value)};
                     }
                     break;
-                case EBaseType.String:
+                case EBaseType.Char:
                     bytes = Encoding.GetEncoding(1251).GetBytes(value.ToString());
                     break;
                 default:
@@ -79,7 +79,7 @@ namespace PrineFen.Storage
             // An empty string means no value, except for String, where it is the empty text.
             if (stringBytes.Length == 0)
             {
-                if (baseType == EBaseType.String)
+                if (baseType == EBaseType.Char)
                 {
                     return "";
                 }
@@ -101,13 +101,13 @@ namespace PrineFen.Storage
                     // BitConverter reads from index 0, so extra trailing bytes are ignored and too
                     // few bytes throw.
                     return BitConverter.ToSingle(bytes, 0);
-                case EBaseType.ULong:
+                case EBaseType.Ulong:
                     return BitConverter.ToUInt32(bytes, 0);
                 case EBaseType.Long:
                     return BitConverter.ToInt32(bytes, 0);
-                case EBaseType.UInt:
+                case EBaseType.Ushort:
                     return BitConverter.ToUInt16(bytes, 0);
-                case EBaseType.Int:
+                case EBaseType.Short:
                     return BitConverter.ToInt16(bytes, 0);
                 case EBaseType.Byte:
                     // A single byte comes back as a byte and anything longer as an array, so a
@@ -121,7 +121,7 @@ namespace PrineFen.Storage
                         return bytes;
                     }
                     
-                case EBaseType.String:
+                case EBaseType.Char:
                     // Joins the decoded characters into one string, starting from a null seed.
                     return Encoding.GetEncoding(1251).GetChars(bytes).Aggregate((string)null, (current, ch) => current + ch);
                 default:

@@ -149,7 +149,7 @@ namespace PrineFen.Storage
         Locator.VisualController.ShowInfoMessage(
           new InfoMessageData(
             string.Format(Resources.XmlConfigurationsStorage_ErrorSaveSetting, fileName, ex.Message),
-            EInfoMessageType.Error, EDelayType.InfinityTime));
+            EInfoMessageType.Error, EDelayType.Long));
       }
     }
 
@@ -248,7 +248,7 @@ namespace PrineFen.Storage
                 {
                   Locator.VisualController.ShowInfoMessage(
                     new InfoMessageData(string.Format(Resources.XmlConfigurationsStorage_ParamWithTagNotExist, loadedparam.Tag),
-                    EInfoMessageType.Error, EDelayType.InfinityTime));
+                    EInfoMessageType.Error, EDelayType.Long));
                 }
               }
             }
@@ -336,7 +336,7 @@ namespace PrineFen.Storage
               {
                 Locator.VisualController.ShowInfoMessage(
                   new InfoMessageData("Ошибка загрузки параметра с тэгом " + loadedparam.Tag + ". " + exception.Message ,
-                  EInfoMessageType.Error, EDelayType.InfinityTime));
+                  EInfoMessageType.Error, EDelayType.Long));
               }
             }
           }
@@ -487,7 +487,7 @@ namespace PrineFen.Storage
                 {
                   Locator.VisualController.ShowInfoMessage(
                     new InfoMessageData("Параметр с тэгом " + loadedparam.Tag + " не найден в текущей конфигурации",
-                    EInfoMessageType.Error, EDelayType.InfinityTime));
+                    EInfoMessageType.Error, EDelayType.Long));
                 }
               }
             }
@@ -554,7 +554,7 @@ namespace PrineFen.Storage
               {
                 Locator.VisualController.ShowInfoMessage(
                   new InfoMessageData("Ошибка загрузки параметра с тэгом " + loadedparam.Tag + ". " + exception.Message,
-                  EInfoMessageType.Warning, EDelayType.Second10));
+                  EInfoMessageType.Warning, EDelayType.Long));
                 NLog.LogManager.GetLogger("Ошибка загрузки параметра с тэгом " + loadedparam.Tag + " адрес " + loadedparam.Address + ".");
               }
             }

@@ -283,17 +283,17 @@ namespace PrineFen.ViewModel
                     // Queued and Cancelled are silent; any other unlisted state throws.
                     switch (feedBack.State)
                     {
-                        case ECommunicatorRequestState.Queued:
+                        case ECommunicatorRequestState.InProcess:
                             break;
-                        case ECommunicatorRequestState.Finished:
+                        case ECommunicatorRequestState.CompletedWithSuccess:
                             if (showMessages && moduleCommand.Notify)
                                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(string.Format(Resources.CommunicationViewModel_CommandSuccess, moduleCommand.Name)));
                             break;
-                        case ECommunicatorRequestState.Failed:
+                        case ECommunicatorRequestState.CompleteWithError:
                             Locator.VisualController.ShowMessageBox(string.Format(Resources.CommunicationViewModel_CommandError, moduleCommand.Name),
                                 MessageBoxButton.OK, MessageBoxIcon.Error);
                             break;
-                        case ECommunicatorRequestState.Cancelled:
+                        case ECommunicatorRequestState.Canceled:
                             break;
                         default:
                             throw new ArgumentOutOfRangeException();
@@ -316,7 +316,7 @@ namespace PrineFen.ViewModel
                 return;
 
 
-            var parameterViewModels = rootParametersOnly ? parameterGroup.ParameterViewModels : parameterGroup.GetAllParameterViewModels(considerSkipGlobalCommandsProperty).FindAll(x => x.Parameter.Register.AccessMode != ERegisterAccessMode.Write && x.Parameter.Register.AccessMode != ERegisterAccessMode.ReadOnce);
+            var parameterViewModels = rootParametersOnly ? parameterGroup.ParameterViewModels : parameterGroup.GetAllParameterViewModels(considerSkipGlobalCommandsProperty).FindAll(x => x.Parameter.Register.AccessMode != ERegisterAccessMode.WriteOnly && x.Parameter.Register.AccessMode != ERegisterAccessMode.None);
 
             if (parameterViewModels.Count > 0)
             {
@@ -351,7 +351,7 @@ namespace PrineFen.ViewModel
 
 
             var parameterViewModels = parameters.FindAll(x =>
-            x.Parameter.Register.AccessMode != ERegisterAccessMode.Write);
+            x.Parameter.Register.AccessMode != ERegisterAccessMode.WriteOnly);
 
             if (parameterViewModels.Count > 0)
             {
@@ -419,19 +419,19 @@ namespace PrineFen.ViewModel
 
             switch (callback.State)
             {
-                case ECommunicatorRequestState.Queued:
+                case ECommunicatorRequestState.InProcess:
                     ConfigurationViewModel.ReadWriteProgressValue = callback.PercentageProgress;
                     break;
-                case ECommunicatorRequestState.Finished:
+                case ECommunicatorRequestState.CompletedWithSuccess:
                     ReadFinished();
                     break;
-                case ECommunicatorRequestState.Failed:
+                case ECommunicatorRequestState.CompleteWithError:
                     // A failure shows the communicator's error text for a long delay and still
                     // finishes, so the UI is not left locked.
                     Locator.VisualController.ShowInfoMessage(new InfoMessageData(callback.ErrorMessage, EInfoMessageType.Error, EDelayType.Long));
                     ReadFinished();
                     break;
-                case ECommunicatorRequestState.Cancelled:
+                case ECommunicatorRequestState.Canceled:
                     ReadFinished();
                     break;
                 default:
@@ -449,7 +449,7 @@ namespace PrineFen.ViewModel
             
             ReadOrWriteNow = true;
 
-            var allParameters = parameterGroup.GetAllParameterViewModels(considerSkipGlobalCommandsProperty).FindAll(x => x.Parameter.CurrentValue != null && x.Parameter.Register.AccessMode != ERegisterAccessMode.Read && x.Parameter.Register.AccessMode != ERegisterAccessMode.ReadOnce);
+            var allParameters = parameterGroup.GetAllParameterViewModels(considerSkipGlobalCommandsProperty).FindAll(x => x.Parameter.CurrentValue != null && x.Parameter.Register.AccessMode != ERegisterAccessMode.ReadOnly && x.Parameter.Register.AccessMode != ERegisterAccessMode.None);
 
             allParameters.ForEach(x => x.CommitCurrentValue());
 
@@ -464,8 +464,8 @@ namespace PrineFen.ViewModel
 
                 // Every callback updates the progress bar; only Finished or Failed end the
                 // operation and unlock the UI.
-                if (feedback.State != ECommunicatorRequestState.Finished &&
-                    feedback.State != ECommunicatorRequestState.Failed)
+                if (feedback.State != ECommunicatorRequestState.CompletedWithSuccess &&
+                    feedback.State != ECommunicatorRequestState.CompleteWithError)
                     return;
 
                 ConfigurationViewModel.ReadWritePanelVisibility = Visibility.Collapsed;
@@ -476,7 +476,7 @@ namespace PrineFen.ViewModel
 
                 ConfigurationViewModel.ParameterGroupEditor?.Refresh();
                 ConfigurationViewModel.TreeViewEnable = true;
-                if (feedback.State != ECommunicatorRequestState.Failed) return;
+                if (feedback.State != ECommunicatorRequestState.CompleteWithError) return;
                 // Each failed register block gets its own message listing the affected parameter
                 // names, one per line. A register can back several parameters, so FindAll is used.
                 // Example: a failed block of two registers gives the plural text followed by both
@@ -815,8 +815,8 @@ namespace PrineFen.ViewModel
         /// </summary>
         private void ReadStateCallback(CommunicatorRequestCallback callback)
         {
-            if (callback.State != ECommunicatorRequestState.Finished &&
-                 callback.State != ECommunicatorRequestState.Failed)
+            if (callback.State != ECommunicatorRequestState.CompletedWithSuccess &&
+                 callback.State != ECommunicatorRequestState.CompleteWithError)
                 return;
 
             var versionParts = new List<int>();

@@ -56,7 +56,7 @@ namespace PrineFen.ViewModel
             else
             {
                 communicators = PluginHost.GetNewPluginInstancesByType<CommunicatorWidgetBase>();
-                communicators.ForEach(x => x.DisplayMode = ECommunicatorWidgetMode.Debugger);
+                communicators.ForEach(x => x.DisplayMode = ECommunicatorWidgetMode.Debug);
                 if (!string.IsNullOrEmpty(Settings.Default.LastCommunicatorName))
                 {
                     var comm = communicators.Find(x => x.Title == Settings.Default.LastCommunicatorName);
@@ -199,7 +199,7 @@ namespace PrineFen.ViewModel
                 try
                 {
                     csvList.ExportToFile(sfd.FileName);
-                    Process.Start(sfd.FileName);
+                    Process.Start(new ProcessStartInfo(sfd.FileName) { UseShellExecute = true });
                 }
                 catch (Exception e)
                 {
@@ -443,13 +443,13 @@ namespace PrineFen.ViewModel
             {
                 selectedCommunicator.Communicator.BeginRead(
                     registers,
-                    ECommunicatorRequestPriority.UrgentReading,
+                    ECommunicatorRequestPriority.High,
                     feedBack =>
                     {
                         // Нотифицируем о прогрессе
                         ReadWriteProgress = feedBack.PercentageProgress;
-                        if (feedBack.State == ECommunicatorRequestState.Finished || 
-							feedBack.State == ECommunicatorRequestState.Error) // Обработка ошибки передается проивдателю
+                        if (feedBack.State == ECommunicatorRequestState.CompletedWithSuccess || 
+							feedBack.State == ECommunicatorRequestState.CompleteWithError) // Обработка ошибки передается проивдателю
 						{
 							// Вызов события Завершения обработки
                             Locator.VisualController.Dispatcher.BeginInvoke(new Action(() =>
@@ -470,14 +470,14 @@ namespace PrineFen.ViewModel
             {
                 selectedCommunicator.Communicator.BeginWrite(
                     registers,
-                    ECommunicatorRequestPriority.UrgentReading,
+                    ECommunicatorRequestPriority.High,
                     isCommand,
                     feedBack =>
                     {
                         // Нотифицируем о прогрессе
                         ReadWriteProgress = feedBack.PercentageProgress;
-                        if (feedBack.State == ECommunicatorRequestState.Finished ||
-						    feedBack.State == ECommunicatorRequestState.Error) // Обработка ошибки передается проивдателю
+                        if (feedBack.State == ECommunicatorRequestState.CompletedWithSuccess ||
+						    feedBack.State == ECommunicatorRequestState.CompleteWithError) // Обработка ошибки передается проивдателю
                         {
 	                        // Вызов события Завершения обработки
 							Locator.VisualController.Dispatcher.BeginInvoke(new Action(() =>
@@ -505,10 +505,10 @@ namespace PrineFen.ViewModel
 
             selectedCommunicator.Communicator.BeginRead(
                 registers,
-                ECommunicatorRequestPriority.UrgentReading,
+                ECommunicatorRequestPriority.High,
                 feedBack =>
                 {
-                    if (feedBack.State != ECommunicatorRequestState.Finished) return;
+                    if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess) return;
                     BuildGraph();
                 });
         }
@@ -516,13 +516,13 @@ namespace PrineFen.ViewModel
 		private void Communicator_ErrorEvent(object sender, CommunicatorErrorEventArgs e)
 		{
 			Locator.VisualController.ShowInfoMessage(new InfoMessageData(e.ErrorMessage,
-				EInfoMessageType.Error, EDelayType.Default));
+				EInfoMessageType.Error, EDelayType.Short));
 		}
 
 		private void Communicator_StateMessageChanged(object sender, CommunicatorStateChangedEventArgs e)
 		{
 			Locator.VisualController.ShowInfoMessage(new InfoMessageData(e.StateMessage,
-				EInfoMessageType.Info, EDelayType.Default));
+				EInfoMessageType.Info, EDelayType.Short));
 		}
 
 		private void Communicator_ConnectionChanged(object sender, CommunicatorConnectionChangedEventArgs e)

@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Forms;
 
-using PrineFen.Communication.Protocol;
 using PrineFen.Common.MVVM;
 
 using PrineFen.DefaultPlugins;
@@ -797,7 +796,7 @@ namespace PrineFen.ViewModel
                 .ParameterGroup.GetAllParametersFromParameterGroup()
                 .FindAll(x => !x.IsRefreshing
                     && x.Register.AccessMode != ERegisterAccessMode.ReadOnly
-                    && x.Register.AccessMode != ERegisterAccessMode.Hidden))
+                    && x.Register.AccessMode != ERegisterAccessMode.None))
             {
                 this.LastSavingParameters.Add((IParameter)lastSavingParameter.Clone());
             }

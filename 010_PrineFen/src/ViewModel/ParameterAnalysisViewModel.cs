@@ -120,7 +120,7 @@ namespace PrineFen.ViewModel
                 try
                 {
                     exporter.ExportToFile(saveDlg.FileName);
-                    Process.Start(saveDlg.FileName);
+                    Process.Start(new ProcessStartInfo(saveDlg.FileName) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {
@@ -342,10 +342,10 @@ namespace PrineFen.ViewModel
             debuggerViewModel.SelectedCommunicator.Communicator.BeginRead(Parameters.Select(x => x.Register),
                 ECommunicatorRequestPriority.Normal, s =>
                 {
-                    if(s.State==ECommunicatorRequestState.Undefined)return;
+                    if(s.State==ECommunicatorRequestState.InProcess)return;
                     Locator.VisualController.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (s.State == ECommunicatorRequestState.RegistersRead || s.State == ECommunicatorRequestState.RegistersUnread)
+                        if (s.State == ECommunicatorRequestState.CompletedWithSuccess || s.State == ECommunicatorRequestState.CompleteWithError)
                         {
                             foreach (var param in Parameters)
                             {
@@ -353,7 +353,7 @@ namespace PrineFen.ViewModel
                                 param.CalcResult();
                             }
                         }
-                        else if(s.State== ECommunicatorRequestState.Cancelled)
+                        else if(s.State== ECommunicatorRequestState.Canceled)
                         {
                             StopReadCommand.Execute(null);
                         }

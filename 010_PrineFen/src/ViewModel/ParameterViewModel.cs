@@ -474,7 +474,7 @@ namespace PrineFen.ViewModel
 			else
 			{
 				if (!string.IsNullOrEmpty(Parameter.DataType.CellTypeName))
-					Locator.VisualController.ShowInfoMessage(new InfoMessageData("Плагин ячейки '" + Parameter.DataType.CellTypeName + "' не найден", EInfoMessageType.Error, EDelayType.FiveSec));
+					Locator.VisualController.ShowInfoMessage(new InfoMessageData("Плагин ячейки '" + Parameter.DataType.CellTypeName + "' не найден", EInfoMessageType.Error, EDelayType.Medium));
 				valueEditor = new SimpleCellEditorViewModel();
 			}
 			// The parameter and the host are set before the first value is pushed. The

@@ -105,11 +105,11 @@ namespace PrineFen.ViewModel
                 }
 
             }
-            if (state.State == EScanState.Completed)
+            if (state.State == EScanState.IsSuccess)
             {
                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(state.ErrorMessage, EInfoMessageType.Error, EDelayType.Manual));
             }
-            else if(state.State==EScanState.Cancelled)
+            else if(state.State==EScanState.IsCanceled)
             {
                 return;
             }

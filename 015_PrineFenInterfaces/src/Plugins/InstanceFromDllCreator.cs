@@ -35,7 +35,7 @@ namespace PrineFen.Interfaces.Plugins
             {
                 try
                 {
-                    var types = Assembly.LoadFile(filename).GetTypes();
+                    var types = Assembly.LoadFrom(filename).GetTypes();
                     foreach (Type type in types)
                     {
                         try
