@@ -387,9 +387,9 @@ namespace PrineFen.XmlModuleConfigurationsProvider
 
         public static bool EnableTableAsCombobox(IParameterGroup parameterGroup)
         {
-            if (parameterGroup.SplitColumnsView == ESplitColumnsView.Manual)
+            if (parameterGroup.SplitColumnsView == ESplitColumnsView.AsComboBox)
                 return true;
-            return parameterGroup.SplitColumnsView == ESplitColumnsView.Automatic && 
+            return parameterGroup.SplitColumnsView == ESplitColumnsView.Auto && 
                 parameterGroup.ChildGroups.Count() > BuildTableAsNodesMaxGroupsLength;
         }
 
@@ -400,7 +400,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 parameterGroups.SplitColumnsNumber.HasValue &&
                 parameterGroups.IsEnableTable())
             {
-                if (parameterGroups.TableView != ETableView.Table || EnableTableAsCombobox(parameterGroups))
+                if (parameterGroups.TableView != ETableView.NodesAsColumns || EnableTableAsCombobox(parameterGroups))
                     return;
 
                 var count = parameterGroups.InternalChildGroups.Count;

@@ -391,7 +391,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 newStruct.Name = columnsNames[i];
                 newStruct.TableId = configuration.NTableLastId;
                 newStruct.FirmWareAvailabilityChecker = new AvailabilityChecker(firmwareVisibility);
-                if (tableGroup.DisplayMode == EDisplayMode.Vertical || guiNode != null)
+                if (tableGroup.DisplayMode == EDisplayMode.PluginOnly || guiNode != null)
                     foreach (var parameter in GetAllParameters(newStruct))
                     {
                         (parameter as XmlParameter).Tag = currentColumn + "." + parameter.Tag;
@@ -1046,7 +1046,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 bool needAlarmLock = reader.IsStartElement("NeedAlarmLock") ? reader.ReadElementContentAsBoolean() : false;
                       
                 //При записи значения в регистр не делаем перевод из кода в адрес         
-                var register = new XmlRegister(registerAddress, use_Hex, byteLength, ERegisterAccessMode.writeOnly);
+                var register = new XmlRegister(registerAddress, use_Hex, byteLength, ERegisterAccessMode.WriteOnly);
 
                 var command = new XmlModuleCommand
                 {

@@ -19,9 +19,9 @@ namespace PrineFen.XmlModuleConfigurationsProvider
         public EValueAdmission IsAdmissible(double dValue)
         {
             if (MinValue != null && dValue < Math.Round(MinValue.Value, 7))
-                return EValueAdmission.Low;
+                return EValueAdmission.Less;
             
-            return MaxValue != null && dValue > Math.Round(MaxValue.Value, 7) ? EValueAdmission.High : EValueAdmission.Admissible;
+            return MaxValue != null && dValue > Math.Round(MaxValue.Value, 7) ? EValueAdmission.Greater : EValueAdmission.Normal;
         }
 
         public double? MinValue { get; set; }

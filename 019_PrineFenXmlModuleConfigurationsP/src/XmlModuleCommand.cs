@@ -1,4 +1,3 @@
-using Common.MVVM.ViewModels.Commands;
 using PrineFen.Interfaces;
 using PrineFen.Interfaces.Configurations;
 

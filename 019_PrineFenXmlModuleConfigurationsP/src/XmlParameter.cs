@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using PrineFen.Interfaces;
 using PrineFen.Interfaces.Configurations;
 
 namespace PrineFen.XmlModuleConfigurationsProvider

@@ -62,9 +62,9 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
       /// <exception cref="System.OperationCanceledException"></exception>
       protected override MemoryStream Complete()
       {
-         // The whole document is laid out here, the slowest step; the first argument selects
-         // Unicode encoding for the text.
-         PdfDocumentRenderer pdfRenderer = new PdfDocumentRenderer(true, PdfFontEmbedding.Default);
+         // The whole document is laid out here, the slowest step; PDFsharp 6 always writes the
+         // text as Unicode.
+         PdfDocumentRenderer pdfRenderer = new PdfDocumentRenderer();
          pdfRenderer.Document = _document;
          pdfRenderer.RenderDocument();
 
@@ -481,8 +481,8 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
 
          Style subscriptionStyle = _document.Styles.AddStyle("Subscription", "Normal");
          subscriptionStyle.ParagraphFormat.SpaceBefore = 6;
-         subscriptionStyle.ParagraphFormat.AddTabStop("8cm", TabAlignment.Center, TabLeader.None);
-         subscriptionStyle.ParagraphFormat.AddTabStop("16cm", TabAlignment.Center, TabLeader.None);
+         subscriptionStyle.ParagraphFormat.AddTabStop("8cm", TabAlignment.Center, TabLeader.Spaces);
+         subscriptionStyle.ParagraphFormat.AddTabStop("16cm", TabAlignment.Center, TabLeader.Spaces);
          subscriptionStyle.ParagraphFormat.Alignment = ParagraphAlignment.Justify;
       }
 
