@@ -37,7 +37,16 @@ namespace PrineFen.XmlModuleConfigurationsProvider
             XsdSchemaPath = Path.Combine(directoryInfo.FullName, XmlConstants.XsdSchemaFilePath);
         }
 
-        public string FullDir { get; set; }
+        private string fullDir;
+        public string FullDir
+        {
+            get => fullDir;
+            set
+            {
+                fullDir = value;
+                xmlModuleConfigurationInfos = null;
+            }
+        }
 
         public string Name => "XML-provider";
 
@@ -194,7 +203,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 SetParents(configurationResult.InternalParameterGroup);
                 SplitColumnTableGuiNodeIfRequired(configurationResult.InternalParameterGroup);
                 SetRefreshingForParameters(configurationResult.InternalParameterGroup);
-                SetPathForAllObjectsParametersGroup(configurationResult.InternalParameterGroup, configurationResult.InternalParameterGroup.Tag);
+                SetPathForAllObjectsParametersGroup(configurationResult.InternalParameterGroup, null);
                 CountCharacters(configurationResult.InternalParameterGroup);
                 SetFirmWareParameters(configurationResult);
             }

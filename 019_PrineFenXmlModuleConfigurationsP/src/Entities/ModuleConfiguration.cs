@@ -54,6 +54,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider.Entities
                 InternalDataTypesDict = InternalDataTypesDict,
                 InternalFormatMeasuresDict = InternalFormatMeasuresDict,
                 InternalRefreshPeriod = InternalRefreshPeriod,
+                TestConnectionPeriod = TestConnectionPeriod,
 
                 InternalModuleInfo = InternalModuleInfo
             };

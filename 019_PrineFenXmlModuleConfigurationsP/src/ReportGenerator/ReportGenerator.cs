@@ -66,7 +66,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
                                     stream.WriteTo(file);
                                 }
 
-                                Process.Start(path);
+                                Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
                             };
                         }
                         catch (OperationCanceledException)
@@ -77,6 +77,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
                         {
                             state.IsError = true;
                             state.ErrorMessage = e.Message;
+                            return;
                         }
 
                         if (pdfGenerator.IsCanceled)
