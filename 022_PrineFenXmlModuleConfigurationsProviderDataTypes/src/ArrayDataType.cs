@@ -79,7 +79,7 @@ namespace PrineFen.XmlModuleConfigurationsProviderDataTypes.DataTypes
                 throw new ArgumentOutOfRangeException(nameof(strValue));
             var array = Array.CreateInstance(ItemType, Length);
             for (var i = 0; i < Length; i++)
-                array.SetValue(base.Parse(items[i], formatMeasure), i);
+                array.SetValue(new DataType(BaseType).Parse(items[i], formatMeasure), i);
             return array;
         }
 

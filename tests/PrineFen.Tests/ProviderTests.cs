@@ -4,8 +4,10 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Xml;
+using System.Xml.Schema;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf.IO;
 using PrineFen.ConfigurationFirmwareVersionsComparer;
@@ -23,7 +25,7 @@ namespace PrineFen.Tests
     /// The XML provider (019) and the data types (022) on Data/SampleModule.xml.
     /// XmlConfigurationsProvider.GetModuleLayout cannot be JIT-compiled on Linux (its catch calls
     /// IVisualController.ShowMessageBox with WPF types), so Parse below runs its steps in its order:
-    /// the same reader settings, the XmlConfigurationParser methods it dispatches to, then its
+    /// the same reader settings and schema, the XmlConfigurationParser methods it dispatches to, then its
     /// private finishing steps (Constants.cs:194-206) by reflection.
     /// </summary>
     public class ProviderTests
@@ -34,7 +36,11 @@ namespace PrineFen.Tests
         {
             var configuration = new ModuleConfiguration();
             var root = (XmlParameterGroup)configuration.ParametersGroup;
-            var settings = new XmlReaderSettings { IgnoreWhitespace = true, IgnoreComments = true };
+            // the schema beside the provider DLL, as GetModuleLayout loads it
+            var schemas = new XmlSchemaSet();
+            schemas.Add(XmlConstants.XsdSchemaUrl, new XmlConfigurationsProvider(null).XsdSchemaPath);
+            var settings = new XmlReaderSettings { IgnoreWhitespace = true, IgnoreComments = true, ValidationType = ValidationType.Schema, Schemas = schemas };
+            settings.ValidationEventHandler += (sender, e) => throw new XmlException(e.Message);
             using (var reader = XmlReader.Create(new StringReader(ConfigurationFileIncludeAggregator.Aggregate(path)), settings))
             {
                 while (reader.Read())
@@ -182,6 +188,25 @@ namespace PrineFen.Tests
             Assert.Equal((ushort)0x21, whole);
             Assert.Equal((ushort)2, status["Range"].ExtractValue(whole));
             Assert.Equal((ushort)0x11, status.IntroduceField("Range", (ushort)1, whole));
+        }
+
+        [Fact]
+        public void ArrayTypesReadAndWriteTextAndValues()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance); // as the program does at start
+            var text = new ArrayDataType(EBaseType.Char, 6, null);
+            var data = new byte[8];
+
+            text.CommitValue(text.Parse("Ток", null), data, 2);
+            Assert.Equal(new byte[] { 0, 0, 0xD2, 0xEE, 0xEA, 0, 0, 0 }, data);
+            Assert.Equal("Ток", text.FetchValue(data, 2));
+            Assert.False(text.TryParse("Too long", null, out _));
+
+            var words = new ArrayDataType(EBaseType.Ushort, 2, null);
+            Assert.Equal(4, words.GetByteLength());
+            words.CommitValue(words.Parse("1 258", null), data, 0);
+            Assert.Equal("1 258", words.ConvertToString(words.FetchValue(data, 0), null));
+            Assert.Equal(new byte[] { 1, 0, 2, 1 }, data.Take(4));
         }
 
         [Fact]
