@@ -102,13 +102,14 @@ namespace PrineFen.Tests
             var first = NewFolder();
             var second = NewFolder();
             File.Copy(SamplePath, Path.Combine(first, "SampleModule.xml"));
-            File.WriteAllText(Path.Combine(first, "Old.xml"), File.ReadAllText(SamplePath).Replace("1.0.0.0", "0.0.0.1"));
+            File.WriteAllText(Path.Combine(first, "Old.xml"), File.ReadAllText(SamplePath).Replace("1.0.0.0", "0.0.0.1").Replace("Samples", ""));
             File.WriteAllText(Path.Combine(second, "Other.xml"), File.ReadAllText(SamplePath).Replace("SampleModule", "OtherModule"));
             var provider = new XmlConfigurationsProvider(first);
 
             var info = Assert.Single(provider.GetModuleLayoutInfos());
             Assert.Equal(("SampleModule", "Sample module", "1.0.0.0", "Samples"), (info.Name, info.Description, info.Version, info.EquipmentName));
-            Assert.Equal(2, provider.GetModuleLayoutInfosWithOld().Count());
+            // without an equipment name a configuration is grouped under the resource's "no category"
+            Assert.Equal(new[] { "<без категории>", "Samples" }, provider.GetModuleLayoutInfosWithOld().Select(x => x.EquipmentName).OrderBy(x => x, StringComparer.Ordinal));
 
             // the folder chosen in the settings widget is listed, not the cached first one
             provider.FullDir = second;
