@@ -14,7 +14,7 @@ namespace PrineFen.Plugins.Common.LogicRules
     #region Rule Constants
     private enum RuleConstants : int
     {
-      RULE_STATEMENT_MINUSGT = 0, //Statement ::= LValue '->' LogicRule
+      RULE_STATEMENT_MINUSGT = 0, //Statement ::= LogicRule '->' LValue
       RULE_STATEMENT = 1,
       RULE_LVALUE_GLOBALMEMORY_DOT_BITNUMBER = 2, //LValue ::= 'globalMemory' '.' BitNumber
       RULE_LOGICRULE_PIPE = 3, //LogicRule ::= LogicRule '|' ConjExpr
@@ -237,7 +237,7 @@ namespace PrineFen.Plugins.Common.LogicRules
     {
       switch (token.Rule.Id)
       {
-        case (int) RuleConstants.RULE_STATEMENT_MINUSGT: // Statement ::= LValue '->' LogicRule  
+        case (int) RuleConstants.RULE_STATEMENT_MINUSGT: // Statement ::= LogicRule '->' LValue  
           return new BinaryExpression(BinaryExpression.EOperation.Assign, CreateExpression(token.Tokens[0]), CreateExpression(token.Tokens[2]));
         case (int) RuleConstants.RULE_STATEMENT:
           return CreateExpression(token.Tokens[0]);
