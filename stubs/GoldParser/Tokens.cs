@@ -14,7 +14,7 @@ namespace com.calitha.goldparser
 
     public int Id { get; }
 
-    public string Name { get; }
+    internal string Name { get; }
 
     /// <summary>Literal text of a terminal, or null.</summary>
     internal string Text { get; set; }
@@ -71,8 +71,6 @@ namespace com.calitha.goldparser
     public Symbol Symbol { get; }
 
     public string Text { get; }
-
-    public override string ToString() => Text;
   }
 
   public class NonterminalToken : Token
