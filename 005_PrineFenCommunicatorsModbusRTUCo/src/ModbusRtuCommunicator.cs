@@ -96,18 +96,18 @@ namespace PrineFen.Communicators.ModbusRTUCommunicator
             if (response == null || request == null)
             {
                 requestResult.ErrorMessage = Resources.RequestOrResponseIsEmpty;
-                requestResult.State = ParseResult.EParseResultState.Error;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
             }
             else if (response.Length < 5)
             {
                 requestResult.ErrorMessage = Resources.ResponseLengthError;
-                requestResult.State = ParseResult.EParseResultState.Error;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
             }
             else if (request[1] == response[1]) //команда в ответе совпадает с командой в запросе - значит ответ правильный
             {
                 try
                 {
-                    if (response[1] == (byte) ModbusRtuCommands.ReadHoldingRegisters)
+                    if (response[1] == (byte) EModbusFunctionCode.ReadHoldingRegisters)
                     {
                         // В массиве response хранятся байты пакета: 3(Code) + 1(перем длина для чтения) + ... + 2(CRC)
                         // Нужно получить длину переменного участка (вычесть 2 байта код и CRC)
@@ -123,15 +123,15 @@ namespace PrineFen.Communicators.ModbusRTUCommunicator
                 catch (Exception ex)
                 {
                     logger.Error(ex.Message);
-                    requestResult.State = ParseResult.EParseResultState.Error;
+                    requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
                     return;
                 }
-                requestResult.State = ParseResult.EParseResultState.Ok;
+                requestResult.State = ParseResult.EParseResultState.IsSuccess;
             }
             else //обработка исключительных ситуаций
             {
                 requestResult.ErrorMessage = GetErrorMessageByResponse(request, response);
-                requestResult.State = ParseResult.EParseResultState.Error;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
             }
         }
 
@@ -195,16 +195,16 @@ namespace PrineFen.Communicators.ModbusRTUCommunicator
             errorMessageBuilder.Append(Resources.ErrorMessageWhenRequesting);
             switch (request[1])
             {
-                case (byte)ModbusRtuCommands.ReadHoldingRegisters:
+                case (byte)EModbusFunctionCode.ReadHoldingRegisters:
                     errorMessageBuilder.Append(Resources.ErrorMessageReading);
                     break;
-                case (byte)ModbusRtuCommands.WriteSingleRegister:
+                case (byte)EModbusFunctionCode.WriteSingleRegisters:
                     errorMessageBuilder.Append(Resources.ErrorMessageCommand);
                     break;
-                case (byte)ModbusRtuCommands.ConnectionTest:
+                case (byte)EModbusFunctionCode.TestConnection:
                     errorMessageBuilder.Append(Resources.ErrorMessageConnectionTest);
                     break;
-                case (byte)ModbusRtuCommands.WriteMultipleRegisters:
+                case (byte)EModbusFunctionCode.WriteMultipleRegisters:
                     errorMessageBuilder.Append(Resources.ErrorMessageWriting);
                     break;
                 default:

@@ -112,7 +112,7 @@ namespace PrineFen.Communicators.ModbusRtuOverTcpCommunicator
             if (response == null || request == null)
             {
                 requestResult.ErrorMessage = Resources.RequestOrResponseIsEmpty;
-                requestResult.State = ParseResult.EParseResultState.Failed;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
                 return;
             }
 
@@ -121,7 +121,7 @@ namespace PrineFen.Communicators.ModbusRtuOverTcpCommunicator
             if (response.Length < 5)
             {
                 requestResult.ErrorMessage = Resources.ResponseLengthError;
-                requestResult.State = ParseResult.EParseResultState.Failed;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
                 return;
             }
 
@@ -151,16 +151,16 @@ namespace PrineFen.Communicators.ModbusRtuOverTcpCommunicator
                 catch (Exception ex)
                 {
                     logger.Error(ex.Message);
-                    requestResult.State = ParseResult.EParseResultState.Failed;
+                    requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
                     return;
                 }
                 // Function codes other than 3 succeed with no ReadData set.
-                requestResult.State = ParseResult.EParseResultState.Success;
+                requestResult.State = ParseResult.EParseResultState.IsSuccess;
                 return;
             }
 
             requestResult.ErrorMessage = GetErrorMessageByResponse(request, response);
-            requestResult.State = ParseResult.EParseResultState.Failed;
+            requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
         }
 
         protected override byte[] ExecuteSimpleRequest(ICommunicatorRequest request)

@@ -104,12 +104,12 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
             if (response == null || request == null)
             {
                 requestResult.ErrorMessage = Properties.Resources.RequestOrResponseIsEmpty;
-                requestResult.State = ParseResult.EParseResultState.Error;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
             }
             else if (response.Length < 9)
             {
                 requestResult.ErrorMessage = Properties.Resources.ResponseLengthError;
-                requestResult.State = ParseResult.EParseResultState.Error;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
             }
             else if (request[0] == response[0] &&
                      request[1] == response[1] &&
@@ -130,18 +130,18 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
                             requestResult.ReadData[i + 1] = response[i + 9];
                         }
                     }
-                    requestResult.State = ParseResult.EParseResultState.Success;
+                    requestResult.State = ParseResult.EParseResultState.IsSuccess;
                 }
                 catch (Exception ex)
                 {
                     logger.Error(ex.Message);
-                    requestResult.State = ParseResult.EParseResultState.Error;
+                    requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
                 }
             }
             else
             {
                 requestResult.ErrorMessage = GetErrorMessageByResponse(request, response);
-                requestResult.State = ParseResult.EParseResultState.Error;
+                requestResult.State = ParseResult.EParseResultState.IsErrorAndRequiredRepeat;
             }
         }
 
