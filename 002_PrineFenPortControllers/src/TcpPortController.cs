@@ -137,17 +137,19 @@ namespace PrineFen.PortControllers
 				try
 				{
 					int received;
+					var progress = 0;
 					do
 					{
 						logger.Trace($"Available bytes is socket: {_socket.Available}");
 
-						received = _socket.Receive(resultBytes,
-							requestCommand.SuccessResponseSize, SocketFlags.None);
+						received = _socket.Receive(resultBytes, progress,
+							resultBytes.Length - progress, SocketFlags.None);
+						progress += received;
 
 						logger.Trace($"Received {received} bytes");
 						logger.Trace("Response: " + BitConverter.ToString(resultBytes));
 
-						if (received >= resultBytes.Length)
+						if (progress >= resultBytes.Length)
 						{
 							logger.Trace($"Message accepted in full");
 							break; //full message is accepted
@@ -162,6 +164,9 @@ namespace PrineFen.PortControllers
 							resultBytes = errorDevCode;
 
 							logger.Trace($"Failed response: {BitConverter.ToString(errorDevCode)}");
+
+							if (progress >= resultBytes.Length)
+								break; //error message is accepted
 						}
 					} while (received > 0);
 				}

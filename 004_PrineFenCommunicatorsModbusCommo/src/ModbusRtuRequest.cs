@@ -13,9 +13,14 @@ namespace PrineFen.Communicators.ModbusCommon
 
 		public bool IsTestRequest { get; }
 
+		/// <summary>
+		/// Индекс кода функции в ответе (1 - RTU, 7 - после заголовка MBAP).
+		/// </summary>
+		public int FunctionCodeIndex { get; init; } = 1;
+
 		public override bool IsResponseError(byte[] response)
 		{
-			return response.Length > 1 && ((response[1] >> 7) & 1) == 1;
+			return response.Length > FunctionCodeIndex && ((response[FunctionCodeIndex] >> 7) & 1) == 1;
 		}
 
 		byte[] ICommunicatorRequest.Data

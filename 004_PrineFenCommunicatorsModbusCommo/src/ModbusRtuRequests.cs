@@ -19,6 +19,8 @@ namespace PrineFen.Communicators.ModbusCommon
 
 		public static ModbusRtuRequest GetReadRequest(byte moduleAddress, int registerAddress, int length)
 		{
+			// с нечетного адреса байта читаем весь регистр, в котором он лежит
+			length += registerAddress % CommunicatorBase.CommunicatorBase.AddressMultiplicator;
 			registerAddress /= CommunicatorBase.CommunicatorBase.AddressMultiplicator;
 			int successResponseSize;
 			if (length == 1)

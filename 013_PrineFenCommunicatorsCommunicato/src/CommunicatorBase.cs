@@ -173,7 +173,8 @@ namespace PrineFen.Communicators.CommunicatorBase
                         throw new ArgumentOutOfRangeException(nameof(requestType), requestType, null);
                 }
 
-                operations.Add(new CommunicatorQueueTaskOperationData(request, groupActionsInfos, group.Address));
+                // прочитанные данные начинаются с регистра, в котором лежит адрес группы
+                operations.Add(new CommunicatorQueueTaskOperationData(request, groupActionsInfos, group.Address - group.Address % AddressMultiplicator));
             }
 
             return operations;

@@ -81,7 +81,7 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
             return new ModbusRtuRequest(data,
                 request.SuccessResponseSize + 6 - 2,
                 request.ErrorResponseSize + 6 - 2,
-                request.IsTestRequest);
+                request.IsTestRequest) { FunctionCodeIndex = 7 };
         }
 
         /// <summary> Проверяет, отвечает ли модуль на тестовый запрос. </summary>

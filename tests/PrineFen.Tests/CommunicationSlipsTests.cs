@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using PrineFen.Communicators.CommunicatorBase;
+using PrineFen.Communicators.ModbusCommon;
+using PrineFen.Communicators.ModbusRtuOverTcpCommunicator;
+using PrineFen.Communicators.ModbusTcpCommunicator;
+using PrineFen.Interfaces.Configurations;
+using PrineFen.PortControllers;
+using PrineFen.XmlModuleConfigurationsProvider;
+using Xunit;
+
+namespace PrineFen.Tests
+{
+    /// <summary>Slips of PLAN §8 in 002, 004 and 016, against a loopback peer that answers as the test says.</summary>
+    public class CommunicationSlipsTests
+    {
+        [Fact]
+        public void TcpPortControllerJoinsAReplyThatComesInTwoPieces()
+        {
+            var reply = RtuFrame(1, 3, 4, 0x11, 0x22, 0x33, 0x44);
+            using var peer = new Peer(false, request => new[] { reply.Take(4).ToArray(), reply.Skip(4).ToArray() });
+            using var port = new TcpPortController("127.0.0.1", peer.Port, 1000, 1000);
+            port.InitOrReconnect();
+
+            Assert.Equal(reply, port.ExecuteCommand(ModbusRtuRequests.GetReadRequest(1, 0, 4)));
+        }
+
+        [Fact]
+        public void ModbusTcpExceptionReplyIsTakenAsItsNineBytes()
+        {
+            // FC08 (periodic connection test) is echoed; FC03 gets the exception "illegal data address"
+            using var peer = new Peer(true, request => new[] { request[7] == 8 ? request : request.Take(4).Concat(new byte[] { 0, 3, request[6], 0x83, 2 }).ToArray() });
+            var responses = new List<byte[]>();
+            using var communicator = new ModbusTcpCommunicator { IpAddress = "127.0.0.1", IpPort = peer.Port, ModuleAddress = 1 };
+            communicator.CommunicationStateEvent += (s, e) => { lock (responses) responses.Add(e.Response); };
+            ModbusTcpCommunicator.TransactionID = 0; // transaction ids below 0x80: byte 1 of the reply has no high bit
+            Connect(communicator);
+
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+            communicator.Read(new[] { new XmlRegister(0, false, 4, ERegisterAccessMode.ReadWrite) });
+
+            Assert.True(stopwatch.Elapsed < TimeSpan.FromSeconds(5), "five tries must not wait for the 2 s read timeout");
+            lock (responses)
+                Assert.Contains(responses, r => r != null && r.Length == 9 && r[7] == 0x83 && r[8] == 2);
+            Assert.DoesNotContain(responses, r => r != null && r.Length > 7 && r[7] == 0x83 && r.Length != 9);
+        }
+
+        [Fact]
+        public void ReadFromAnOddByteAddressGetsItsOwnBytesAndTheLastRegister()
+        {
+            // the peer's register n holds byte 2n (low) and 2n+1 (high): each byte's value is its address
+            using var peer = new Peer(false, request =>
+            {
+                if (request[1] == 8)
+                    return new[] { request };
+                int start = request[2] << 8 | request[3], count = request[4] << 8 | request[5];
+                var data = Enumerable.Range(start, count).SelectMany(n => new[] { (byte)(2 * n + 1), (byte)(2 * n) });
+                return new[] { RtuFrame(request[0], 3, data.Prepend((byte)(2 * count)).ToArray()) };
+            });
+            using var communicator = new ModbusRtuOverTcpCommunicator { IpAddress = "127.0.0.1", IpPort = peer.Port, ModuleAddress = 1 };
+            Connect(communicator);
+            var register = new XmlRegister(3, false, 2, ERegisterAccessMode.ReadWrite);
+
+            communicator.Read(new[] { register });
+
+            Assert.Equal(new byte[] { 3, 4 }, register.Content);
+        }
+
+        private static void Connect(CommunicatorBase communicator)
+        {
+            using var done = new ManualResetEventSlim();
+            communicator.BeginConnect(() => done.Set());
+            Assert.True(done.Wait(10000) && communicator.IsConnected);
+        }
+
+        private static byte[] RtuFrame(byte address, byte function, params byte[] body)
+        {
+            var frame = new[] { address, function }.Concat(body).Concat(new byte[2]).ToArray();
+            var crc = Crc16.Calculate(frame, frame.Length - 2);
+            frame[frame.Length - 2] = crc.High;
+            frame[frame.Length - 1] = crc.Low;
+            return frame;
+        }
+
+        /// <summary>Loopback peer: reads each request (RTU FC03/FC08: 8 bytes; MBAP: header and length) and sends the answer's pieces 100 ms apart.</summary>
+        private sealed class Peer : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+
+            public Peer(bool mbap, Func<byte[], byte[][]> answer)
+            {
+                listener.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        using var client = listener.AcceptTcpClient();
+                        var stream = client.GetStream();
+                        while (true)
+                        {
+                            var request = Read(stream, mbap ? 6 : 8);
+                            if (mbap)
+                                request = request.Concat(Read(stream, request[5])).ToArray();
+                            foreach (var piece in answer(request))
+                            {
+                                stream.Write(piece);
+                                Thread.Sleep(100);
+                            }
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // the client went away
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+            private static byte[] Read(NetworkStream stream, int count)
+            {
+                var bytes = new byte[count];
+                stream.ReadExactly(bytes);
+                return bytes;
+            }
+
+            public void Dispose() => listener.Stop();
+        }
+    }
+}
