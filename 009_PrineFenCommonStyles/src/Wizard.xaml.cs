@@ -89,7 +89,7 @@ namespace PrineFen.Common.Styles
 
                     tabItems.Add( new TabItem 
                     { 
-                        Header = Resources.Step + " " + WizardPages.Count.ToString(),
+                        Header = Properties.Resources.Step + " " + WizardPages.Count.ToString(),
                         Content = item,
                         MinWidth = 40
                     } );
@@ -158,7 +158,7 @@ namespace PrineFen.Common.Styles
 
         private void TabControl_OnSelectionChanged( object sender, SelectionChangedEventArgs e )
         {
-            NextButtonTextBox.Text = ( TabControl.SelectedIndex == 0 ? Resources.Start : Resources.Next );
+            NextButtonTextBox.Text = ( TabControl.SelectedIndex == 0 ? Properties.Resources.Start : Properties.Resources.Next );
         }
     }
 }
