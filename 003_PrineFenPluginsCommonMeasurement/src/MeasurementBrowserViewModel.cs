@@ -183,7 +183,7 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser
                 Host.VisualController.ShowInfoMessage(
                     new InfoMessageData(
                         $"{Properties.Resources.DeserializationError} {nameof(MeasurementBrowser)}. {message}",
-                        EInfoMessageType.Error, EDelayType.Normal));
+                        EInfoMessageType.Error, EDelayType.Medium));
             }
 
             Refresh();
@@ -285,7 +285,7 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser
                 ECommunicatorRequestPriority.Normal,
                 result =>
                     {
-                        if (result.State != ECommunicatorRequestState.Finished)
+                        if (result.State != ECommunicatorRequestState.CompletedWithSuccess)
                         {
                             return;
                         }

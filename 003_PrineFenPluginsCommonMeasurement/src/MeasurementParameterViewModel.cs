@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Media;
+using PrineFen.Interfaces;
 using PrineFen.Interfaces.Configurations;
 using PrineFen.Interfaces.Plugins;
 using PrineFen.Plugins.Common.MeasurementsBrowser.Model;
@@ -20,8 +21,8 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser
             {
                 hostSupervisor.VisualController.ShowInfoMessage(
                     new InfoMessageData(
-                        $"{Properties.Resources.NotFoundDataTypeMessage} '{measurementParameter.DataType}'",
-                        EInfoMessageType.Error, EDelayType.Normal));
+                        string.Format(Properties.Resources.NotFoundDataTypeMessage, $"'{measurementParameter.DataType}'"),
+                        EInfoMessageType.Error, EDelayType.Medium));
                 return;
             }
 
@@ -44,8 +45,8 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser
             {
                 hostSupervisor.VisualController.ShowInfoMessage(
                     new InfoMessageData(
-                        $"{Properties.Resources.WrongAddressMessage} '{measurementParameter.Address}' {Properties.Resources.OfParameterMessage} '{measurementParameter.Description}'",
-                        EInfoMessageType.Error, EDelayType.Normal));
+                        string.Format(Properties.Resources.WrongAddressMessage, $"'{measurementParameter.Address}'") + " " + string.Format(Properties.Resources.OfParameterMessage, $"'{measurementParameter.Description}'"),
+                        EInfoMessageType.Error, EDelayType.Medium));
             }
 
             switch (Source.ViewType)
