@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using System.Runtime.Loader;
 using PrineFen.Interfaces;
 using PrineFen.Interfaces.Configurations;
@@ -10,6 +11,8 @@ using PrineFen.Plugins.Common.CellCalc;
 using PrineFen.Plugins.Common.CellEnum;
 using PrineFen.Plugins.Common.CellFlag;
 using PrineFen.Plugins.Common.CellUnion;
+using PrineFen.Plugins.Common.MeasurementsBrowser;
+using PrineFen.Plugins.Common.MeasurementsBrowser.Model;
 using Xunit;
 
 namespace PrineFen.Tests
@@ -21,23 +24,36 @@ namespace PrineFen.Tests
     /// (PluginHost.GetNewPluginInstanceByName, PluginHost.cs:29-35; MEF's catalogs cannot load the views' XAML types here),
     /// then LoadValueEditor (ParameterViewModel.cs:482-485) with UpdateValueEditor (:455-458) and ValueEditorValueChanged (:491-504).
     /// Loading an editor class resolves the one WPF type its override names (CellValueEditorBase.GetResourceDictionary
-    /// returns a ResourceDictionary): the static constructor answers that lookup with an assembly holding only an empty
-    /// System.Windows.ResourceDictionary. Nothing of WPF runs here; the views are checked by building.
+    /// returns a ResourceDictionary), and the measurements browser's model holds two WPF enums (HorizontalAlignment,
+    /// Orientation): AnswerPresentationFramework answers those lookups (from the test assembly's start, before any class binds it) with an assembly holding only an empty
+    /// System.Windows.ResourceDictionary and the two enums. Nothing of WPF runs here; the views are checked by building.
     /// </summary>
     public class CellEditorsTests
     {
-        static CellEditorsTests()
+        [ModuleInitializer]
+        internal static void AnswerPresentationFramework()
         {
             AssemblyLoadContext.Default.Resolving += (context, name) =>
             {
                 if (name.Name != "PresentationFramework") return null;
                 var builder = new PersistedAssemblyBuilder(new AssemblyName(name.Name), typeof(object).Assembly);
-                builder.DefineDynamicModule(name.Name).DefineType("System.Windows.ResourceDictionary", TypeAttributes.Public).CreateType();
+                var module = builder.DefineDynamicModule(name.Name);
+                module.DefineType("System.Windows.ResourceDictionary", TypeAttributes.Public).CreateType();
+                DefineEnum(module, "System.Windows.HorizontalAlignment", "Left", "Center", "Right", "Stretch");
+                DefineEnum(module, "System.Windows.Controls.Orientation", "Horizontal", "Vertical");
                 var stream = new MemoryStream();
                 builder.Save(stream);
                 stream.Position = 0;
                 return context.LoadFromStream(stream);
             };
+        }
+
+        private static void DefineEnum(ModuleBuilder module, string name, params string[] literals)
+        {
+            var type = module.DefineEnum(name, TypeAttributes.Public, typeof(int));
+            for (var i = 0; i < literals.Length; i++)
+                type.DefineLiteral(literals[i], i);
+            type.CreateType();
         }
 
         private static IParameter Sample(string tag, string path = null)
@@ -143,6 +159,33 @@ namespace PrineFen.Tests
             editor.K = 2;
             editor.B = 5;
             Assert.Equal(205d, editor.Result);
+        }
+
+        [Fact]
+        public void MeasurementsBrowserReadsItsXmlAndUnrollsAnArray()
+        {
+            // the sample's status parameter carrying a MeasurementBrowser layout: one block repeated for two channels
+            var path = Path.Combine(Path.GetTempPath(), "prinefen-browser-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, File.ReadAllText(ProviderTests.SamplePath).Replace(
+                "<Register Address=\"0x10\" Offset=\"0\" AccessMode=\"ReadOnly\" Type=\"status\"/>",
+                "<Register Address=\"0x10\" Offset=\"0\" AccessMode=\"ReadOnly\" Type=\"status\"/><AdditionalInfo>" +
+                "<MeasurementBrowser xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><Items>" +
+                "<Item xsi:type=\"Array\" Var1Start=\"1\" Var1Step=\"1\" AddressIncrement=\"0x100\" Iterations=\"2\"><Item xsi:type=\"Block\"><Items>" +
+                "<Item xsi:type=\"Header\" Text=\"Channel {var1}\" HorizontalAlignment=\"Center\"/>" +
+                "<Item xsi:type=\"MeasurementParameter\" Address=\"0018\" DataType=\"u16\" Description=\"Value {var1}\" ViewType=\"GreenLed\"/>" +
+                "</Items></Item></Item></Items></MeasurementBrowser></AdditionalInfo>"));
+            var additionalInfo = Sample("STATUS", path).AdditionalInfo;
+
+            // MeasurementBrowserViewModel.SetParameters (MeasurementBrowserViewModel.cs:162-168)
+            var parameterXml = additionalInfo.Replace(@"xmlns=""http://tempuri.org/PrineFen.xsd""", "");
+            var serializer = new System.Xml.Serialization.XmlSerializer(typeof(MeasurementBrowser));
+            var blockItems = (MeasurementBrowser)serializer.Deserialize(new StringReader(parameterXml));
+            var parsed = new MeasurementBrowserViewModel().ParseArrayItems(blockItems.Items);
+
+            Assert.Equal(2, parsed.Count);
+            var channels = parsed.Cast<Block>().Select(b => (((Header)b.Items[0]).Text, ((MeasurementParameter)b.Items[1]).Description,
+                ((MeasurementParameter)b.Items[1]).Address, ((MeasurementParameter)b.Items[1]).ViewType));
+            Assert.Equal(new[] { ("Channel 1", "Value 1", "24", EViewType.GreenLed), ("Channel 2", "Value 2", "280", EViewType.GreenLed) }, channels);
         }
     }
 }
