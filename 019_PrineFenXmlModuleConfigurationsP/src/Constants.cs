@@ -37,7 +37,16 @@ namespace PrineFen.XmlModuleConfigurationsProvider
             XsdSchemaPath = Path.Combine(directoryInfo.FullName, XmlConstants.XsdSchemaFilePath);
         }
 
-        public string FullDir { get; set; }
+        private string fullDir;
+        public string FullDir
+        {
+            get => fullDir;
+            set
+            {
+                fullDir = value;
+                xmlModuleConfigurationInfos = null;
+            }
+        }
 
         public string Name => "XML-provider";
 
@@ -194,7 +203,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 SetParents(configurationResult.InternalParameterGroup);
                 SplitColumnTableGuiNodeIfRequired(configurationResult.InternalParameterGroup);
                 SetRefreshingForParameters(configurationResult.InternalParameterGroup);
-                SetPathForAllObjectsParametersGroup(configurationResult.InternalParameterGroup, configurationResult.InternalParameterGroup.Tag);
+                SetPathForAllObjectsParametersGroup(configurationResult.InternalParameterGroup, null);
                 CountCharacters(configurationResult.InternalParameterGroup);
                 SetFirmWareParameters(configurationResult);
             }
@@ -387,9 +396,9 @@ namespace PrineFen.XmlModuleConfigurationsProvider
 
         public static bool EnableTableAsCombobox(IParameterGroup parameterGroup)
         {
-            if (parameterGroup.SplitColumnsView == ESplitColumnsView.Manual)
+            if (parameterGroup.SplitColumnsView == ESplitColumnsView.AsComboBox)
                 return true;
-            return parameterGroup.SplitColumnsView == ESplitColumnsView.Automatic && 
+            return parameterGroup.SplitColumnsView == ESplitColumnsView.Auto && 
                 parameterGroup.ChildGroups.Count() > BuildTableAsNodesMaxGroupsLength;
         }
 
@@ -400,7 +409,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 parameterGroups.SplitColumnsNumber.HasValue &&
                 parameterGroups.IsEnableTable())
             {
-                if (parameterGroups.TableView != ETableView.Table || EnableTableAsCombobox(parameterGroups))
+                if (parameterGroups.TableView != ETableView.NodesAsColumns || EnableTableAsCombobox(parameterGroups))
                     return;
 
                 var count = parameterGroups.InternalChildGroups.Count;
