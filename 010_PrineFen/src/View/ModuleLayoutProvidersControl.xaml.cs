@@ -4,7 +4,7 @@ using PrineFen.ViewModel;
 namespace PrineFen.View
 {
     /// <summary>
-    /// Панель библиотеки модулей: поставщики конфигураций и последние файлы настроек.
+    /// Панель библиотеки модулей: показывает поставщиков конфигураций (шаблон в ModuleConfigurationsView.xaml).
     /// </summary>
     public partial class ModuleLayoutProvidersControl : UserControl
     {
@@ -12,7 +12,6 @@ namespace PrineFen.View
         {
             ViewModel = viewModel;
             InitializeComponent();
-            recentConfigurationsContent.Content = recentConfigurations;
         }
 
         public ModuleLayoutsProvidersViewModel ViewModel { get; }

@@ -14,6 +14,6 @@ namespace PrineFen.ViewModel
 
         public EAlignment Type { get; }
 
-        public string Name => Type == EAlignment.Vertical ? Resources.TabsPanelViewModel_Vertical : Resources.TabsPanelViewModel_Horizontal;
+        public override string ToString() => Type == EAlignment.Vertical ? Resources.TabsPanelViewModel_Vertical : Resources.TabsPanelViewModel_Horizontal;
     }
 }
