@@ -60,7 +60,7 @@ namespace PrineFen
             {
                 string codeBase = Assembly.GetExecutingAssembly().CodeBase;
                 var uri = new UriBuilder(codeBase);
-                string path = Uri.UnescapeDataString(uri.Path);
+                string path = uri.Uri.LocalPath;
                 return Path.GetDirectoryName(path);
             }
         }

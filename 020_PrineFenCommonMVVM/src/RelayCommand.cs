@@ -34,10 +34,12 @@ namespace PrineFen.Common.MVVM
     public class RelayCommand<T> : ICommand
     {
         private readonly Action<T> execute;
+        private readonly Func<T, bool> canExecute;
 
-        public RelayCommand(Action<T> execute)
+        public RelayCommand(Action<T> execute, Func<T, bool> canExecute = null)
         {
             this.execute = execute;
+            this.canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged
@@ -46,7 +48,7 @@ namespace PrineFen.Common.MVVM
             remove { CommandManager.RequerySuggested -= value; }
         }
 
-        public bool CanExecute(object parameter) => true;
+        public bool CanExecute(object parameter) => canExecute == null || canExecute((T)parameter);
 
         public void Execute(object parameter) => execute((T)parameter);
     }

@@ -29,10 +29,10 @@ namespace PrineFen.ViewModel
         readonly ICommand closeCommand;
         public ICommand CloseCommand => closeCommand;
         /// <summary>
-        /// CodeBase is a URI, so its path is unescaped to turn sequences such as %20 back into
-        /// characters before the directory is taken.
+        /// CodeBase is a URI, so its local path (unescaped, drive first) is taken before the
+        /// directory.
         /// </summary>
-        public static string AssemblyDirectory => Path.GetDirectoryName(Uri.UnescapeDataString(new UriBuilder(Assembly.GetExecutingAssembly().CodeBase).Path));
+        public static string AssemblyDirectory => Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
 
         public ModuleLayoutsProvidersViewModel(Action closeAction, Action<IModuleLayout> openConfiguration)
         {

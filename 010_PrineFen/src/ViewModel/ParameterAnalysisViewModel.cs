@@ -52,9 +52,7 @@ namespace PrineFen.ViewModel
                     int pa = XmlConfigurationParser.ParseHexOrDecValue(p.ParameterAddress, out useHex);
                     int? bitOffset = !string.IsNullOrWhiteSpace(p.BitOffset) ? (int?)int.Parse(p.BitOffset) : null;
                     int? bitLength = !string.IsNullOrWhiteSpace(p.BitLength) ? (int?)int.Parse(p.BitLength) : null;
-                    if (p.SelectedParameterDataType.Item2 == EBaseType.Enum ||
-                        p.SelectedParameterDataType.Item2 == EBaseType.BitsField ||
-                        p.SelectedParameterDataType.Item2 == EBaseType.Bits)
+                    if (bitOffset.HasValue && bitLength.HasValue)
                     {
                         p.DataType = new EnumDataType(p.SelectedParameterDataType.Item2) { BitOffset = bitOffset, BitLength = bitLength };
 

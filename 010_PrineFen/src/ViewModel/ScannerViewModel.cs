@@ -107,7 +107,7 @@ namespace PrineFen.ViewModel
             }
             if (state.State == EScanState.IsSuccess)
             {
-                Locator.VisualController.ShowInfoMessage(new InfoMessageData(state.ErrorMessage, EInfoMessageType.Error, EDelayType.Manual));
+                Locator.VisualController.ShowInfoMessage(new InfoMessageData(state.ErrorMessage, EInfoMessageType.Error, EDelayType.Long));
             }
             else if(state.State==EScanState.IsCanceled)
             {

@@ -16,7 +16,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider.Widget
         {
             provider = new XmlConfigurationsProvider(
                 Path.GetDirectoryName(
-                    Uri.UnescapeDataString(new UriBuilder(Assembly.GetExecutingAssembly().CodeBase).Path)
+                    new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath
                 ) + "\\Configs");
             settingsViewModel = new XmlConfigurationsProviderSettingsViewModel(provider);
         }
