@@ -52,9 +52,7 @@ namespace PrineFen.ViewModel
                     int pa = XmlConfigurationParser.ParseHexOrDecValue(p.ParameterAddress, out useHex);
                     int? bitOffset = !string.IsNullOrWhiteSpace(p.BitOffset) ? (int?)int.Parse(p.BitOffset) : null;
                     int? bitLength = !string.IsNullOrWhiteSpace(p.BitLength) ? (int?)int.Parse(p.BitLength) : null;
-                    if (p.SelectedParameterDataType.Item2 == EBaseType.Enum ||
-                        p.SelectedParameterDataType.Item2 == EBaseType.BitsField ||
-                        p.SelectedParameterDataType.Item2 == EBaseType.Bits)
+                    if (bitOffset.HasValue && bitLength.HasValue)
                     {
                         p.DataType = new EnumDataType(p.SelectedParameterDataType.Item2) { BitOffset = bitOffset, BitLength = bitLength };
 
@@ -120,7 +118,7 @@ namespace PrineFen.ViewModel
                 try
                 {
                     exporter.ExportToFile(saveDlg.FileName);
-                    Process.Start(saveDlg.FileName);
+                    Process.Start(new ProcessStartInfo(saveDlg.FileName) { UseShellExecute = true });
                 }
                 catch (Exception ex)
                 {
@@ -342,10 +340,10 @@ namespace PrineFen.ViewModel
             debuggerViewModel.SelectedCommunicator.Communicator.BeginRead(Parameters.Select(x => x.Register),
                 ECommunicatorRequestPriority.Normal, s =>
                 {
-                    if(s.State==ECommunicatorRequestState.Undefined)return;
+                    if(s.State==ECommunicatorRequestState.InProcess)return;
                     Locator.VisualController.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (s.State == ECommunicatorRequestState.RegistersRead || s.State == ECommunicatorRequestState.RegistersUnread)
+                        if (s.State == ECommunicatorRequestState.CompletedWithSuccess || s.State == ECommunicatorRequestState.CompleteWithError)
                         {
                             foreach (var param in Parameters)
                             {
@@ -353,7 +351,7 @@ namespace PrineFen.ViewModel
                                 param.CalcResult();
                             }
                         }
-                        else if(s.State== ECommunicatorRequestState.Cancelled)
+                        else if(s.State== ECommunicatorRequestState.Canceled)
                         {
                             StopReadCommand.Execute(null);
                         }
