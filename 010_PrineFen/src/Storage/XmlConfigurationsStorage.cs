@@ -224,9 +224,6 @@ namespace PrineFen.Storage
         deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
         samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
         {
-          //т.е. в первую очередь установим коммент
-          samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
           foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
           {
             //ищем нашел нашу группу
@@ -256,6 +253,7 @@ namespace PrineFen.Storage
           loadedAction(foundConfig);
         }, Resources.XmlConfigurationsStorage_LoadParameters + " " + foundConfig.ModuleInfo.Name, true);
 
+        samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
         Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
         return;
       }
@@ -291,9 +289,6 @@ namespace PrineFen.Storage
         deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
         samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
         {
-          //т.е. в первую очередь установим коммент
-          samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
           foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
           {
             //ищем нашел нашу группу, получаем список параметров
@@ -343,6 +338,7 @@ namespace PrineFen.Storage
           loadedAction(foundConfig);
         }, Resources.XmlConfigurationsStorage_LoadParameters + " " + foundConfig.ModuleInfo.Name, true);
 
+        samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
         Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
         return;
       }
@@ -378,8 +374,6 @@ namespace PrineFen.Storage
     /// <param name="loadedAction"> Действие, вызываемое с каждым прочитанным файлом, если ошибка при чтении, первый аргумент null </param>
     public static void Load(IModuleLayoutsProvider provider, Action<IModuleLayout, string> loadedAction)
     {
-      var configs = new List<IModuleLayout>();
-
       var openFileDialog = new OpenFileDialog
       {
         Title = Resources.XmlConfigurationsStorage_OpeningFilesSetting,
@@ -421,7 +415,7 @@ namespace PrineFen.Storage
           }
         }
       }
-      if (configs.Count <= 0) return;
+      if (openFileDialog.FileNames.Length <= 0) return;
       //сохраним каталог последней загрузки
       Settings.Default.LastLoadDir = new FileInfo(openFileDialog.FileNames[0]).Directory.FullName;
     }
@@ -463,9 +457,6 @@ namespace PrineFen.Storage
         deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
         samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
         {
-          //т.е. в первую очередь установим коммент
-          samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
           foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
           {
             //ищем нашел нашу группу
@@ -495,6 +486,7 @@ namespace PrineFen.Storage
           importCompleted();
         }, Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
 
+        samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
         Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
         return;
       }
@@ -510,9 +502,6 @@ namespace PrineFen.Storage
         deserializedSavingObject.GroupNames.ForEach(x => groups.Add(new XmlSavingGroupInfo(x, null)));
         samplingSavingGroupsViewModel = new DialogSavingGroupsViewModel(groups, sample =>
         {
-          //т.е. в первую очередь установим коммент
-          samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
-
           foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
           {
             //ищем нашу группу
@@ -555,13 +544,14 @@ namespace PrineFen.Storage
                 Locator.VisualController.ShowInfoMessage(
                   new InfoMessageData("Ошибка загрузки параметра с тэгом " + loadedparam.Tag + ". " + exception.Message,
                   EInfoMessageType.Warning, EDelayType.Long));
-                NLog.LogManager.GetLogger("Ошибка загрузки параметра с тэгом " + loadedparam.Tag + " адрес " + loadedparam.Address + ".");
+                NLog.LogManager.GetCurrentClassLogger().Error(exception, "Ошибка загрузки параметра с тэгом " + loadedparam.Tag + " адрес " + loadedparam.Address + ".");
               }
             }
           }
           importCompleted();
         }, Resources.XmlConfigurationsStorage_LoadParameters + " " + configuration.ModuleInfo.Name, true);
 
+        samplingSavingGroupsViewModel.Comment = deserializedSavingObject.Comment;
         Locator.VisualController.ShowDialog(samplingSavingGroupsViewModel);
         return;
       }

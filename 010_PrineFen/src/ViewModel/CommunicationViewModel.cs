@@ -139,7 +139,7 @@ namespace PrineFen.ViewModel
                 if (unlockAlarmModuleCommand != null)
                     ExecuteCommand(unlockAlarmModuleCommand, false);
                 else
-                    Locator.VisualController.ShowMessageBox(Resources.CommunicationViewModel_CommandLockAlarmLogicNotFound, MessageBoxButton.OK, MessageBoxIcon.Error);
+                    Locator.VisualController.ShowMessageBox(Resources.CommunicationViewModel_CommandUnockAlarmLogicNotFound, MessageBoxButton.OK, MessageBoxIcon.Error);
             }, CheckCommandCanExecute);
 
             LockAlarmLogicCommand = new RelayCommand(() =>
@@ -147,13 +147,14 @@ namespace PrineFen.ViewModel
                 if (lockAlarmModuleCommand != null)
                     ExecuteCommand(lockAlarmModuleCommand, false);
                 else
-                    Locator.VisualController.ShowMessageBox(Resources.CommunicationViewModel_CommandUnockAlarmLogicNotFound, MessageBoxButton.OK, MessageBoxIcon.Error);
+                    Locator.VisualController.ShowMessageBox(Resources.CommunicationViewModel_CommandLockAlarmLogicNotFound, MessageBoxButton.OK, MessageBoxIcon.Error);
 
             }, CheckCommandCanExecute);
 
 
             OpenInDebuggerCommand = new RelayCommand(() =>
             {
+                ConfigurationViewModel.DebuggerMode = true;
             });
             // Restores the communicator last chosen, matched by Title; if none matches, or nothing
             // was saved, the first available one is used. With an empty list, selectedCommunicator
@@ -392,9 +393,9 @@ namespace PrineFen.ViewModel
                 foreach (var registersInfo in
                     callback.FinishedRegistersInfos.Where(x => !x.IsSuccess).Select(x => x.Registers))
                 {
-                    var badParameters = parameterViewModels.Find(x => false);
+                    var badParameters = parameterViewModels.FindAll(x => registersInfo.Contains(x.Parameter.Register));
 
-                    badParameters?.ResetToNullValue();
+                    badParameters.ForEach(x => x.ResetToNullValue());
 
                 }
 

@@ -30,7 +30,11 @@ namespace PrineFen.ViewModel
 
             ShowParameterGroupCommand = new RelayCommand<IParameterGroup>(g =>
             {
+                _model.SelectedFirmWareVersion = thisViewModel.CompareResult.NewParameters.Find(x=>x.ParameterGroup==g)==null
+                                                                                        ? thisViewModel.SelectedOldVersion
+                                                                                        : thisViewModel.SelectedNewVersion;
 
+                _model.ParameterGroupViewModel.GetAllGroupViewModels().Find(x => x.ParameterGroup.TagsPath == g.TagsPath).IsSelected = true;
             });
 
             Close = new RelayCommand(() =>

@@ -137,7 +137,9 @@ namespace PrineFen.ViewModel
                 foreach (var configurationDirectory in group)
                     if (maxdate != configurationDirectory.DateTime)
                     {
-                        RecentConfigHistory.Remove(ConcatString(configurationDirectory));
+                        var history = RecentConfigHistory;
+                        history.Remove(ConcatString(configurationDirectory));
+                        RecentConfigHistory = history;
                         listInfos.Remove(configurationDirectory);
                     }
             }

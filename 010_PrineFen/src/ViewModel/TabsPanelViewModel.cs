@@ -64,7 +64,7 @@ namespace PrineFen.ViewModel
         public void RemoveTab(ITab tab)
         {
             Tabs.Remove(tab);
-            existConfigEditors.Remove(existConfigEditors.Find(x => x.Content == tab));
+            existConfigEditors.Remove(existConfigEditors.Find(x => x.Content == tab.Content));
 
             if (Tabs.Count > 0 && Tabs.ToList().FindAll(x => x.IsChecked == true).Count == 0)
             {
