@@ -87,20 +87,20 @@ namespace PrineFen.ViewModel
             {
                 ConnectingProcessVisibility = Visibility.Visible;
                 RaisePropertyChanged("ConnectingProcessVisibility");
-                selectedCommunicator.Communicator.BeginConnect(
+                SelectedCommunicator.Communicator.BeginConnect(
                     () =>
                     {
                         // Коммуникатору предоставили возможность запуска Коннекта через свой TaskPool, несмотря на то, что все 
                         // делегаты должны выполняться в GUI-потоку (иначе все ломается после того, как в каналах связи реализую
                         // возможность подключатья/и отключаться без прекращения работы программы)
-                        if (!selectedCommunicator.Communicator.IsConnected)
+                        if (!SelectedCommunicator.Communicator.IsConnected)
                         {
                             Communicator_ConnectionChanged(null, new CommunicatorConnectionChangedEventArgs(false));
                         }
                     });
             },
                 () => SelectedCommunicator != null);
-            DisconnectCommand = new RelayCommand(() => selectedCommunicator.Communicator.Disconnect());
+            DisconnectCommand = new RelayCommand(() => SelectedCommunicator.Communicator.Disconnect());
             
 
             AddDataCommand = new RelayCommand(
@@ -142,7 +142,7 @@ namespace PrineFen.ViewModel
                 }
 
                 BeginReadOrWriteWithProgress(true);
-            }, () => selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+            }, () => SelectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             StopCyclicReadCommand = new RelayCommand(() =>
             {
@@ -159,13 +159,13 @@ namespace PrineFen.ViewModel
             {
                 isReadOrWriteNow = true;
                 BeginReadOrWriteWithProgress(false);
-            }, () => selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+            }, () => SelectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             WriteCommandDataCommand = new RelayCommand(() =>
             {
                 isReadOrWriteNow = true;
                 BeginReadOrWriteWithProgress(false, true);
-            }, () => selectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
+            }, () => SelectedCommunicator.Communicator.IsConnected && !isReadOrWriteNow);
 
             Action exportToCSV = () =>
             {

@@ -129,7 +129,7 @@ namespace PrineFen.ViewModel
 
             AddDataCommand = new RelayCommand(() =>
             {
-                var addr = XmlConfigurationParser.ParseHexOrDecValue(DataAddress, out var hexAdddress);
+                var addr = XmlConfigurationParser.ParseHexOrDecValue(DataAddress, out var hexAdddress) * XmlConstants.AddressMultiplicator;
 
                 int offsetToNext = new DataType(SelectedDataType.Item2).GetByteLength();
                 for (int i = 0; i < DataAmount; i++)

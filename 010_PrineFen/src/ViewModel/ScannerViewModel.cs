@@ -105,11 +105,11 @@ namespace PrineFen.ViewModel
                 }
 
             }
-            if (state.State == EScanState.IsSuccess)
+            if (state.State == EScanState.IsError)
             {
                 Locator.VisualController.ShowInfoMessage(new InfoMessageData(state.ErrorMessage, EInfoMessageType.Error, EDelayType.Long));
             }
-            else if(state.State==EScanState.IsCanceled)
+            else if(state.State==EScanState.InProcess)
             {
                 return;
             }
