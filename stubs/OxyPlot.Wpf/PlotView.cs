@@ -35,7 +35,10 @@ namespace OxyPlot.Wpf
         {
             var view = (PlotView)d;
             view.currentModel = (PlotModel)e.NewValue;
-            ((IPlotModel)e.OldValue)?.AttachPlotView(null);
+            if (e.OldValue is PlotModel oldModel && oldModel.PlotView == view)
+                ((IPlotModel)oldModel).AttachPlotView(null);
+            // Модель одна на представление: шаблон, созданный заново, забирает её у прежнего
+            ((IPlotModel)e.NewValue)?.AttachPlotView(null);
             ((IPlotModel)e.NewValue)?.AttachPlotView(view);
             view.InvalidatePlot(true);
         }
