@@ -98,8 +98,9 @@ namespace PrineFen.Stubs
         /// <summary>Writes a line per request served, when set.</summary>
         public Action<string> Log { get; set; }
 
-        /// <summary>Listens on 127.0.0.1:port; mbap: Modbus TCP, else raw RTU frames (CRC included) on the socket.</summary>
-        public void StartTcp(int port, bool mbap)
+        /// <summary>Listens on 127.0.0.1:port (0: a free one); mbap: Modbus TCP, else raw RTU frames (CRC included) on the socket.</summary>
+        /// <returns>The port listened on.</returns>
+        public int StartTcp(int port, bool mbap)
         {
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
@@ -113,6 +114,7 @@ namespace PrineFen.Stubs
                     Run(() => Serve(client.GetStream(), mbap));
                 }
             });
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
         /// <summary>Answers RTU frames on a serial port (a path such as a socat pty link works on Linux).</summary>
