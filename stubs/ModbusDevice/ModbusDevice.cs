@@ -117,13 +117,21 @@ namespace PrineFen.Stubs
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
-        /// <summary>Answers RTU frames on a serial port (a path such as a socat pty link works on Linux).</summary>
+        /// <summary>Answers RTU frames on a serial port; a path (a socat pty link, already raw) is opened as a file,
+        /// which answers at once where SerialPort on Linux adds tens of milliseconds.</summary>
         public void StartSerial(string portName)
         {
-            var port = new SerialPort(portName, 19200) { ReadTimeout = SerialPort.InfiniteTimeout };
-            port.Open();
-            open.Add(port);
-            Run(() => Serve(port.BaseStream, false));
+            Stream stream;
+            if (File.Exists(portName))
+                stream = new FileStream(portName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 0);
+            else
+            {
+                var port = new SerialPort(portName, 19200) { ReadTimeout = SerialPort.InfiniteTimeout };
+                port.Open();
+                stream = port.BaseStream;
+            }
+            open.Add(stream);
+            Run(() => Serve(stream, false));
         }
 
         public void Dispose()

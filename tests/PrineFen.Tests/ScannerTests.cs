@@ -8,10 +8,17 @@ using Xunit;
 
 namespace PrineFen.Tests
 {
+    // The scan waits a fixed time for each reply: run it alone, not beside the other test classes.
+    [CollectionDefinition(nameof(ScannerTests), DisableParallelization = true)]
+    public class ScannerTestsCollection
+    {
+    }
+
     // ModbusScannerBase does not load without WPF (IModuleScanner.ScanSettingsWidget is a System.Windows.Media.Visual)
     // and its constructor lists ports through WMI (SerialPortController.GetFilteredComPort), so this test takes the
     // scan loop's own step (ModbusScannerBase.Scanning: its port controller and timeouts, the request of
     // ModbusRtuScannerViewModel.GetIdentityInfoRequest, the "found" rule) over addresses 1-6 of a pty bus.
+    [Collection(nameof(ScannerTests))]
     public class ScannerTests
     {
         [Fact]
@@ -20,15 +27,10 @@ namespace PrineFen.Tests
             using var pty = new PtyPair();
             using var server = new ModbusDeviceServer(new ModbusDevice(2), new ModbusDevice(5));
             server.StartSerial(pty.B);
-            const int speed = 4800;
+            // 300 baud: the scan waits 4 + 120000/300 = 404 ms for a reply; SerialPort on Linux hands over a pty's bytes
+            // tens of ms late, past the 6-29 ms windows of the speeds the scanner lists
+            const int speed = 300;
             var found = new List<byte>();
-
-            // the stand-in's first reply JIT-compiles its path: wake it with the communicator's timeouts first
-            using (var warmUp = new SerialPortController(pty.A, speed, 500, 500))
-            {
-                warmUp.InitOrReconnect();
-                warmUp.ExecuteCommand(ModbusRtuRequests.GetTestConnectionRequest(2));
-            }
 
             using (var serialPortController = new SerialPortController(pty.A, speed, 1000, 4 + (int)Math.Ceiling(120000d / speed)))
             {
