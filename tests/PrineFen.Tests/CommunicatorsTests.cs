@@ -115,10 +115,10 @@ namespace PrineFen.Tests
     internal sealed class PtyPair : IDisposable
     {
         private readonly Process socat;
+        private readonly string folder = Directory.CreateTempSubdirectory("ptys").FullName;
 
         public PtyPair()
         {
-            var folder = Directory.CreateTempSubdirectory("ptys").FullName;
             A = Path.Combine(folder, "A");
             B = Path.Combine(folder, "B");
             socat = Process.Start("socat", $"pty,raw,echo=0,link={A} pty,raw,echo=0,link={B}");
@@ -135,6 +135,7 @@ namespace PrineFen.Tests
         {
             socat.Kill();
             socat.WaitForExit();
+            Directory.Delete(folder, true);
         }
     }
 }
