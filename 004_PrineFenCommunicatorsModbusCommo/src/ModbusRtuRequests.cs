@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PrineFen.Communicators.ModbusCommon
 {
@@ -7,6 +8,9 @@ namespace PrineFen.Communicators.ModbusCommon
 	{
 		public static ModbusRtuRequest GetWriteRequest(byte moduleAddress, int registerAddress, byte[] writeData, bool isCommandRequest)
 		{
+			// с нечетного адреса байта пишем весь регистр, в котором он лежит: младший байт дополняется нулем, как и нечетная длина
+			if (writeData != null && registerAddress % CommunicatorBase.CommunicatorBase.AddressMultiplicator > 0)
+				writeData = new byte[] { 0 }.Concat(writeData).ToArray();
 			registerAddress /= CommunicatorBase.CommunicatorBase.AddressMultiplicator;
 			if (writeData == null || writeData.Length == 0)
 				return null;

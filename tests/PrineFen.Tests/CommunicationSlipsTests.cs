@@ -70,6 +70,15 @@ namespace PrineFen.Tests
             Assert.Equal(new byte[] { 3, 4 }, register.Content);
         }
 
+        [Fact]
+        public void WriteFromAnOddByteAddressPutsItsByteIntoTheHighHalfOfItsRegister()
+        {
+            // byte 3 is the high byte of register 1
+            var frame = ((ICommunicatorRequest)ModbusRtuRequests.GetWriteRequest(1, 3, new byte[] { 0xAB }, false)).Data;
+
+            Assert.Equal(new byte[] { 1, 0x10, 0, 1, 0, 1, 2, 0xAB, 0 }, frame.Take(9));
+        }
+
         private static void Connect(CommunicatorBase communicator)
         {
             using var done = new ManualResetEventSlim();
