@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -145,6 +146,21 @@ namespace PrineFen.Tests
             var saving = Assert.Single(layout.SavingGroups);
             Assert.Equal(("Settings", "ROOT.SET"), (saving.Name, saving.TagPaths.Single()));
             Assert.Same(layout.ReportGroups.Single(), layout.ParametersGroup.FindParameterGroupByTagPath(saving.TagPaths.Single().Split('.')));
+        }
+
+        [Fact]
+        public void FormatNumbersParseUnderRussianNumberSettings()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+            try
+            {
+                Assert.Equal(0.1, ParametersByTag(Parse(SamplePath))["LIMIT"].Format.Coeff_B);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
