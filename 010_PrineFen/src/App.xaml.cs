@@ -13,6 +13,8 @@ namespace PrineFen
     /// </summary>
     public partial class App : Application
     {
+        private MainViewModel mainViewModel;
+
         /// <summary>
         /// Язык интерфейса. Сохраняется в настройках, полностью применяется после перезапуска.
         /// </summary>
@@ -41,7 +43,7 @@ namespace PrineFen
             // DirectoryCatalog в PluginHost требует существующие папки
             Directory.CreateDirectory(Path.Combine(PluginHost.AssemblyDirectory, "plugins", "communicators"));
 
-            var mainViewModel = new MainViewModel();
+            mainViewModel = new MainViewModel();
             MainWindow = new MainWindow { DataContext = mainViewModel };
             MainWindow.Show();
             mainViewModel.Init();
@@ -49,7 +51,7 @@ namespace PrineFen
 
         protected override void OnExit(ExitEventArgs e)
         {
-            ((MainViewModel)MainWindow.DataContext).TabsPanel?.Dispose();
+            mainViewModel.TabsPanel?.Dispose();
             Settings.Default.Save();
             base.OnExit(e);
         }

@@ -36,7 +36,7 @@ namespace PrineFen
                     ? Brushes.Green
                     : Brushes.Red;
                 var message = "Запрос: [" + string.Join(" ", stateEventArgs.Request.Select(x => x.ToString("X2"))) + "]" +
-                              "\nОтвет:   [" + string.Join(" ", stateEventArgs.Response.Select(x => x.ToString("X2"))) + "]" +
+                              "\nОтвет:   [" + string.Join(" ", (stateEventArgs.Response ?? new byte[0]).Select(x => x.ToString("X2"))) + "]" +
                               "\nСостояние: [" + (stateEventArgs.IsSuccess
                                   ? "Успешно"
                                   : "Ошибка") + "]";

@@ -22,6 +22,14 @@ namespace PrineFen.XmlModuleConfigurationsProviderDataTypes.DataTypes
 
         public string CellTypeName { get; }
 
+        /// <summary>
+        /// Вид типа для проверки при вставке из буфера: базовый тип и ячейка
+        /// </summary>
+        public override string ToString()
+        {
+            return $"{BaseType} {CellTypeName}";
+        }
+
         public virtual void FilterByVersion(IVersion version)
         {
         }

@@ -121,6 +121,18 @@ namespace PrineFen.Tests
         }
 
         [Fact]
+        public void CopiedValuesPasteOnlyIntoParametersOfTheSameType()
+        {
+            // the key that copy and paste compare (DefaultNodeEditorViewModel.cs:105,271)
+            var p = ByTag(ProviderTests.Parse(ProviderTests.SamplePath));
+            string Key(string tag) => $"{p[tag].DataType}";
+            Assert.Equal(Key("SETPOINT"), Key("DELAY"));
+            Assert.Equal(Key("HEATER"), Key("FAN"));
+            Assert.NotEqual(Key("SETPOINT"), Key("PRESSURE"));
+            Assert.NotEqual(Key("SETPOINT"), Key("MODE"));
+        }
+
+        [Fact]
         public void SavingGroupsDialogHandsOverOnlyTheTickedGroupsAfterItClosed()
         {
             var infos = new List<ISavingGroupInfo> { new XmlSavingGroupInfo("Settings", new List<string> { "ROOT.SET" }), new XmlSavingGroupInfo("State", new List<string> { "ROOT.STATE" }) };

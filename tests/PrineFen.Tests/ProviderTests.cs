@@ -297,11 +297,21 @@ namespace PrineFen.Tests
         public void FailedReportIsReportedAsAnErrorOnly()
         {
             var layout = Parse(SamplePath);
+            var listening = new ManualResetEventSlim();
+            IEnumerable<IParameterGroup> Groups()
+            {
+                listening.Wait(); // the report task reads the groups only once the state is listened to
+                yield return null;
+            }
 
-            var state = new ReportGenerator(Path.Combine(NewFolder(), "report.pdf")).Generate(layout, new IParameterGroup[] { null });
+            var state = new ReportGenerator(Path.Combine(NewFolder(), "report.pdf")).Generate(layout, Groups());
+            string messageWhenFailed = null;
+            state.StateChanged += s => messageWhenFailed ??= s.IsError ? s.ErrorMessage ?? "" : null;
+            listening.Set();
 
             Assert.True(SpinWait.SpinUntil(() => state.IsError, 10000));
             Assert.False(SpinWait.SpinUntil(() => state.IsSuccess, 500));
+            Assert.False(string.IsNullOrEmpty(messageWhenFailed)); // the dialog shows its box when IsError turns true
         }
     }
 }

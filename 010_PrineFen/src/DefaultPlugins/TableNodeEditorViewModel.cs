@@ -119,7 +119,7 @@ namespace PrineFen.DefaultPlugins
                 DataGrid = null;
             }
 
-            DataGrid = new ExtendedDataGrid();
+            DataGrid = new ExtendedDataGrid { AutoGenerateColumns = false };
             DataGrid.KeyDown += GridParameters_OnKeyDown;
             DataGrid.SelectedCellsChanged += DataGridSelectedCellsChanged;
         }

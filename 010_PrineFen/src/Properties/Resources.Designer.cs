@@ -615,7 +615,7 @@ namespace PrineFen.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на &quot;AntXML файлы (*.antxml)|*.antxml|Все файлы (*.*)|*.*&quot;.
+        ///   Ищет локализованную строку, похожую на &quot;Файлы конфигуратора модулей (*.modbcf)|*.modbcf|Старые файлы конфигуратора модулей (*.modcfg)|*.modcfg|Все файлы (*.*)|*.*&quot;.
         /// </summary>
         public static string LoadFileSettingsFilter {
             get {
@@ -1201,7 +1201,7 @@ namespace PrineFen.Properties {
         }
         
         /// <summary>
-        ///   Ищет локализованную строку, похожую на &quot;AntXML файлы (*.antxml)|*.antxml|Все файлы (*.*)|*.*&quot;.
+        ///   Ищет локализованную строку, похожую на &quot;Файлы конфигуратора модулей (*.modbcf)|*.modbcf|Все файлы (*.*)|*.*&quot;.
         /// </summary>
         public static string SaveFileSettingsFilter {
             get {

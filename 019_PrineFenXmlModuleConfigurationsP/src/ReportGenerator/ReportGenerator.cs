@@ -75,8 +75,8 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
                         }
                         catch (Exception e)
                         {
-                            state.IsError = true;
                             state.ErrorMessage = e.Message;
+                            state.IsError = true;
                             return;
                         }
 
