@@ -73,6 +73,8 @@ namespace PrineFen.Common.Styles
         public Wizard()
         {
             InitializeComponent();
+            BackButton.Content = Properties.Resources.Back;
+            FinnishButton.Content = Properties.Resources.Finish;
             WizardPages = new ObservableCollection<WizardPage>();
 
             TabControl.FontSize = 14;

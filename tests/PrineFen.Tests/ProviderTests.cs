@@ -110,7 +110,7 @@ namespace PrineFen.Tests
             var info = Assert.Single(provider.GetModuleLayoutInfos());
             Assert.Equal(("SampleModule", "Sample module", "1.0.0.0", "Samples"), (info.Name, info.Description, info.Version, info.EquipmentName));
             // without an equipment name a configuration is grouped under the resource's "no category"
-            Assert.Equal(new[] { "<без категории>", "Samples" }, provider.GetModuleLayoutInfosWithOld().Select(x => x.EquipmentName).OrderBy(x => x, StringComparer.Ordinal));
+            Assert.Equal(new[] { XmlModuleConfigurationsProvider.Properties.Resources.NoCategory, "Samples" }, provider.GetModuleLayoutInfosWithOld().Select(x => x.EquipmentName).OrderBy(x => x, StringComparer.Ordinal));
 
             // the folder chosen in the settings widget is listed, not the cached first one
             provider.FullDir = second;

@@ -624,6 +624,15 @@ namespace PrineFen.Properties {
         }
         
         /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Тестовые запросы&quot;.
+        /// </summary>
+        public static string LogWindow_TestRequests {
+            get {
+                return ResourceManager.GetString("LogWindow_TestRequests", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Ищет локализованную строку, похожую на &quot;Изменение языка&quot;.
         /// </summary>
         public static string MainViewModel_Changing_the_language {
@@ -764,6 +773,213 @@ namespace PrineFen.Properties {
         public static string ModuleDebuggerViewModel_ValueInModules {
             get {
                 return ResourceManager.GetString("ModuleDebuggerViewModel_ValueInModules", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Добавить&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Add {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Add", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Адрес в байтах&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_AddressInBytes {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_AddressInBytes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Анализ&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Analysis {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Analysis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Среднее: {0:0.###}&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Average {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Average", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Очистить&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Clear {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Clear", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Столбцы&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Columns {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Columns", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Количество&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Count {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Count", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Циклически, период (с):&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_CyclicPeriod {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_CyclicPeriod", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Линии&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Lines {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Lines", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Макс: {0}&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Max {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Max", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Мин: {0}&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Min {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Min", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Нет параметров&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_NoParameters {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_NoParameters", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Анализ параметров&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_ParameterAnalysis {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_ParameterAnalysis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Период (с):&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Period {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Period", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;График&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Plot {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Plot", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Прочитать&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Read {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Read", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Выборок:&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Samples {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Samples", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Выборок: {0}&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_SamplesCount {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_SamplesCount", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Масштаб X:&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_ScaleX {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_ScaleX", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Старт&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Start {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Start", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Стоп&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Stop {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Stop", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Записать&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_Write {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_Write", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Ищет локализованную строку, похожую на &quot;Записать команду&quot;.
+        /// </summary>
+        public static string ModuleDebuggerView_WriteCommand {
+            get {
+                return ResourceManager.GetString("ModuleDebuggerView_WriteCommand", resourceCulture);
             }
         }
         
