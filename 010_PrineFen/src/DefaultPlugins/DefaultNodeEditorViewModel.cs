@@ -93,7 +93,8 @@ namespace PrineFen.DefaultPlugins
                     return;
                 var parametersList = (List<ClipboardParameterGroupData>)dataObj.GetData(typeof(List<ClipboardParameterGroupData>));
                 var undoCommands = new List<ParameterUndoCommand>();
-                var allParameters = GetAllParameterViewModels();
+                // Те же параметры, что берёт Copy: значения ложатся по индексу туда, откуда взяты
+                var allParameters = GetAllParameterViewModels().FindAll(x => !x.Parameter.IsRefreshing && x.Parameter.Register.AccessMode != ERegisterAccessMode.ReadOnly);
                 for (var i = 0; i < allParameters.Count; i++)
                 {
                     if (parametersList != null)
@@ -267,7 +268,7 @@ namespace PrineFen.DefaultPlugins
             List<ClipboardParameterGroupData> parameterGroupDatasList;
             if (withChild)
             {
-                var allParameters = ParameterGroup.GetAllParametersFromParameterGroup().FindAll(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.ReadOnly);
+                var allParameters = GetAllParameterViewModels().Select(x => x.Parameter).ToList().FindAll(x => !x.IsRefreshing && x.Register.AccessMode != ERegisterAccessMode.ReadOnly);
                 parameterGroupDatasList = allParameters.Select(param => new ClipboardParameterGroupData {DataTypeInfo = $"{param.DataType}", Value = param.CurrentValue }).ToList();
             }
             else

@@ -84,6 +84,7 @@ namespace PrineFen.DefaultPlugins
                 DataGrid.Columns.Clear();
                 DataGrid.ItemsSource = null;
                 DataGrid.Items.Clear();
+                dataGridCellsWithLostFocus.Clear();
                 BuildParametersAsRowsView(selectedSplitColumnGroupItem.ParameterGroupViewModels);
             }
         }
@@ -285,13 +286,15 @@ namespace PrineFen.DefaultPlugins
                     if (frameworkElement == null)
                         continue;
 
+                    // column order, not display order: a dragged header keeps its bound parameter index
+                    int columnIndex = DataGrid.Columns.IndexOf(cellInfo.Column);
                     frameworkElement.LostFocus += (se, ev) =>
                     {
                         var parameterRowItem = cellInfo.Item as ParameterRowItem;
                         if (parameterRowItem != null)
-                            parameterRowItem.Parameters[cellInfo.Column.DisplayIndex].UpdateValueEditor();
+                            parameterRowItem.Parameters[columnIndex].UpdateValueEditor();
                         else
-                            ((GroupRowItem) cellInfo.Item).Parameters[cellInfo.Column.DisplayIndex].UpdateValueEditor();
+                            ((GroupRowItem) cellInfo.Item).Parameters[columnIndex].UpdateValueEditor();
                     };
 
                     dataGridCellsWithLostFocus.Add(cellInfo, frameworkElement);

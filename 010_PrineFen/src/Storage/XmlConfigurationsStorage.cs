@@ -36,8 +36,8 @@ namespace PrineFen.Storage
 
       Locator.VisualController.ShowDialog(new DialogSavingGroupsViewModel(configuration.SavingGroups, r =>
       {
-        DialogSavingGroupsResultHandler(r, fileName, configuration);
-        successSavedAction?.Invoke(new SuccessSettingsSavedInfo(fileName, r.SelectedGroupInfos));
+        if (DialogSavingGroupsResultHandler(r, fileName, configuration))
+          successSavedAction?.Invoke(new SuccessSettingsSavedInfo(fileName, r.SelectedGroupInfos));
       }, Resources.XmlConfigurationsStorage_SaveParameters + " " + configuration.ModuleInfo.Name, false));
     }
 
@@ -78,10 +78,10 @@ namespace PrineFen.Storage
       SaveToFile(saveFileDialog.FileName, configuration, successSavedAction);
     }
 
-    private static void DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName,
+    private static bool DialogSavingGroupsResultHandler(DialogSavingGroupsViewModel dialogSavingGroupsResult, string fileName,
                                                         IModuleLayout configuration)
     {
-      if (dialogSavingGroupsResult.SelectedGroupInfos.Count <= 0) return;
+      if (dialogSavingGroupsResult.SelectedGroupInfos.Count <= 0) return false;
       try
       {
         var resultContainer = new SavingContainerForAddress(configuration.ModuleInfo.Name)
@@ -143,6 +143,7 @@ namespace PrineFen.Storage
         {
           Settings.Default.Save();
         }
+        return true;
       }
       catch (Exception ex)
       {
@@ -150,6 +151,7 @@ namespace PrineFen.Storage
           new InfoMessageData(
             string.Format(Resources.XmlConfigurationsStorage_ErrorSaveSetting, fileName, ex.Message),
             EInfoMessageType.Error, EDelayType.Long));
+        return false;
       }
     }
 

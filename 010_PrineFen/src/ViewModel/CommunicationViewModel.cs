@@ -118,7 +118,7 @@ namespace PrineFen.ViewModel
                 WriteGroup(configurationViewModel.SelectedGroup);
                 ConfigurationViewModel.TreeViewEnable = false;
             }, () => (CheckCommandCanExecute() && LockAlarmLogicVisibility == Visibility.Visible) ||
-                     (ConfigurationViewModel.ModuleConfiguration.AlarmLogicParameter == null && SelectedCommunicator.Communicator.IsConnected && !ReadOrWriteNow));
+                     (ConfigurationViewModel.ModuleConfiguration.AlarmLogicParameter == null && SelectedCommunicator != null && SelectedCommunicator.Communicator.IsConnected && !ReadOrWriteNow));
 
             // Downloads pass false for isEqualValuesWithModuleValues, so the module's values
             // replace the editor's values instead of only being compared.
@@ -463,10 +463,11 @@ namespace PrineFen.ViewModel
             {
                 ConfigurationViewModel.ReadWriteProgressValue = feedback.PercentageProgress;
 
-                // Every callback updates the progress bar; only Finished or Failed end the
+                // Every callback updates the progress bar; only Finished, Failed or Cancelled end the
                 // operation and unlock the UI.
                 if (feedback.State != ECommunicatorRequestState.CompletedWithSuccess &&
-                    feedback.State != ECommunicatorRequestState.CompleteWithError)
+                    feedback.State != ECommunicatorRequestState.CompleteWithError &&
+                    feedback.State != ECommunicatorRequestState.Canceled)
                     return;
 
                 ConfigurationViewModel.ReadWritePanelVisibility = Visibility.Collapsed;

@@ -42,6 +42,7 @@ namespace PrineFen.ViewModel
         private int readWriteProgress;
         private double scaleX;
         private CommunicatorWidgetBase selectedCommunicator;
+        private readonly Timer cyclicReadTimer;
 
         public ModuleDebuggerViewModel(Action close,
             CommunicatorWidgetBase selectedCommunicator = null,
@@ -67,18 +68,18 @@ namespace PrineFen.ViewModel
                     selectedCommunicator = communicators[0];
                 }
             }
-            SelectedCommunicator = selectedCommunicator;
             if (selectedCommunicator == null)
             {
                 throw new Exception("Can't found communicator");
             }
+            SelectedCommunicator = selectedCommunicator;
 
             scaleX = 1;
             CloseButtonVisibility = isPartialDebuggerMode ? Visibility.Collapsed : Visibility.Visible;
             MainBorderThickness = isPartialDebuggerMode ? new Thickness(0) : new Thickness(1);
             CommunicatorSettingsEnable = !isPartialDebuggerMode;
 
-            var cyclicReadTimer = new Timer(CyclicRead, null, Timeout.Infinite, Timeout.Infinite);
+            cyclicReadTimer = new Timer(CyclicRead, null, Timeout.Infinite, Timeout.Infinite);
 
             PlotModel = new PlotModel();
             Data = new ObservableCollection<DebugRegisterViewModel>();
@@ -461,7 +462,7 @@ namespace PrineFen.ViewModel
                                 CommandManager.InvalidateRequerySuggested();
                             }));
 
-                            BuildGraph(true);
+                            Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph(true));
                         }
                     });
                 
@@ -498,10 +499,14 @@ namespace PrineFen.ViewModel
         {
             var registers = new List<IRegister>();
 
-            foreach (var parameter in Data)
+            // Строки меняются в GUI-потоке, поэтому и перебираются в нём
+            Locator.VisualController.Dispatcher.Invoke(() =>
             {
-                registers.Add(parameter.Register);
-            }
+                foreach (var parameter in Data)
+                {
+                    registers.Add(parameter.Register);
+                }
+            });
 
             selectedCommunicator.Communicator.BeginRead(
                 registers,
@@ -509,7 +514,7 @@ namespace PrineFen.ViewModel
                 feedBack =>
                 {
                     if (feedBack.State != ECommunicatorRequestState.CompletedWithSuccess) return;
-                    BuildGraph();
+                    Locator.VisualController.Dispatcher.BeginInvoke(() => BuildGraph());
                 });
         }
 
@@ -543,6 +548,9 @@ namespace PrineFen.ViewModel
                 ConnectingProcessVisibility = Visibility.Collapsed;
                 StopBtnVisibility = Visibility.Collapsed;
                 ReadBtnVisibility = Visibility.Visible;
+                // Без связи циклическое чтение останавливается, как по кнопке Стоп
+                cyclicReadTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                isReadOrWriteNow = false;
             }
             RaisePropertyChanged("DisconnectVisibility");
             RaisePropertyChanged("ConnectVisibility");
@@ -560,7 +568,7 @@ namespace PrineFen.ViewModel
             {
                 if (debugReg.Value != null)
                 {
-                    data.Add(new ColumnItem(Convert.ToDouble(debugReg.Value)));
+                    data.Add(new ColumnItem(Convert.ToDouble(debugReg.Value), data.Count));
                 }
             }
 

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using PrineFen.Common.MVVM;
+using PrineFen.Interfaces;
 using PrineFen.Interfaces.Configurations;
 using PrineFen.XmlModuleConfigurationsProvider.Properties;
 
@@ -66,7 +67,8 @@ namespace PrineFen.ViewModel
         {
             Task.Factory.StartNew(() =>
             {
-                EquipmentGroups = new List<EquipmentGroup>();
+                // Built in a local list and published whole, so a reader or a second run never sees it half-built
+                var equipmentGroups = new List<EquipmentGroup>();
                 var infoViewModels = Provider.GetModuleLayoutInfos()
                     .Select(info => new ModuleConfigurationInfoViewModel(info, selectedConfigurationChanged)).ToList();
                 // Sorting by name before grouping keeps each group's items in name order, since
@@ -74,33 +76,35 @@ namespace PrineFen.ViewModel
                 infoViewModels.Sort((x1, x2) => String.Compare(x1.Name, x2.Name, StringComparison.Ordinal));
                 foreach (var configurationInfosGroup in infoViewModels.GroupBy(x => x.ModuleConfigurationInfo.EquipmentName))
                 {
-                    EquipmentGroups.Add(new EquipmentGroup
+                    equipmentGroups.Add(new EquipmentGroup
                     {
                         GroupName = configurationInfosGroup.Key,
                         ConfigurationInfos = configurationInfosGroup.ToList()
                     });
                 }
-                EquipmentGroups.Sort((x1, x2) => String.Compare(x1.GroupName, x2.GroupName, StringComparison.Ordinal));
+                equipmentGroups.Sort((x1, x2) => String.Compare(x1.GroupName, x2.GroupName, StringComparison.Ordinal));
                 // The NoCategory group is moved to the end after the sort; IndexOf of null gives
                 // -1 when there is no such group. Example: groups B, A and NoCategory end up as A,
                 // B, NoCategory.
-                var index = EquipmentGroups.IndexOf(EquipmentGroups.FirstOrDefault(b => b.GroupName == Resources.NoCategory));
+                var index = equipmentGroups.IndexOf(equipmentGroups.FirstOrDefault(b => b.GroupName == Resources.NoCategory));
                 if (index >= 0)
                 {
-                    var x = EquipmentGroups[index];
-                    EquipmentGroups.RemoveAt(index);
-                    EquipmentGroups.Add(x);
+                    var x = equipmentGroups[index];
+                    equipmentGroups.RemoveAt(index);
+                    equipmentGroups.Add(x);
                 }
                 // An All group holding every layout goes first, so the final order is All, then
                 // the named groups, then NoCategory.
-                EquipmentGroups.Insert(0, new EquipmentGroup { GroupName = Properties.Resources.All, ConfigurationInfos = infoViewModels });
+                equipmentGroups.Insert(0, new EquipmentGroup { GroupName = Properties.Resources.All, ConfigurationInfos = infoViewModels });
+                EquipmentGroups = equipmentGroups;
                 // The list is built on a worker thread, so the change notice is posted to the UI
                 // dispatcher at ApplicationIdle priority.
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() =>
                   {
                       RaisePropertyChanged(nameof(EquipmentGroups));
                   }));
-            });
+            }).ContinueWith(t => Locator.VisualController.ShowInfoMessage(new InfoMessageData(t.Exception.InnerException.Message)),
+                TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 }

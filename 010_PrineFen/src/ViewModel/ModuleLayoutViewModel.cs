@@ -33,7 +33,10 @@ namespace PrineFen.ViewModel
     {
         private readonly bool enableSaveCommand = true;
 
-        private readonly List<NodeEditorBase> existEditors = new List<NodeEditorBase>();
+        private readonly Dictionary<DefaultNodeEditorViewModel, NodeEditorBase> existEditors = new Dictionary<DefaultNodeEditorViewModel, NodeEditorBase>();
+
+        // Editors are set one after another, so a quick reselection cannot mix two groups
+        private Task setEditorTask = Task.CompletedTask;
 
         private readonly object ob = new object();
 
@@ -406,10 +409,10 @@ namespace PrineFen.ViewModel
 
         internal void SetEditor(DefaultNodeEditorViewModel defaultEditor)
         {
-            Task.Factory.StartNew(() =>
+            this.setEditorTask = this.setEditorTask.ContinueWith(t =>
             {
                 string guiPluginName = defaultEditor.ParameterGroup.GuiPluginName;
-                var existEditor = this.existEditors.Find(x => x == defaultEditor);
+                this.existEditors.TryGetValue(defaultEditor, out var existEditor);
 
                 if (existEditor != null)
                 {
@@ -446,9 +449,9 @@ namespace PrineFen.ViewModel
                     this.ParameterGroupEditor.SetHost(this);
                     this.ParameterGroupEditor.SetParameters(defaultEditor.ParameterGroup.Parameters);
 
-                    if (!this.existEditors.Contains(this.ParameterGroupEditor))
+                    if (!this.existEditors.ContainsKey(defaultEditor))
                     {
-                        this.existEditors.Add(this.ParameterGroupEditor);
+                        this.existEditors.Add(defaultEditor, this.ParameterGroupEditor);
                     }
                 }
 

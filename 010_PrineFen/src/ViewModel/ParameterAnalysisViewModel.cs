@@ -192,7 +192,7 @@ namespace PrineFen.ViewModel
         {
             get
             {
-                var p = Parameters.FirstOrDefault(x => x.Samples.Count >= 0);
+                var p = Parameters.FirstOrDefault(x => x.Samples.Count > 0);
                 return p == null ? Visibility.Collapsed : Visibility.Visible;
             }
         }
@@ -299,19 +299,19 @@ namespace PrineFen.ViewModel
                     var minY = values.Min(x => x.Y);
                     var maxY = values.Max(x => x.Y);
                    
-                    if (bottomAxis.Minimum > minX)
+                    if (double.IsNaN(bottomAxis.Minimum) || bottomAxis.Minimum > minX)
                     {
                         bottomAxis.Minimum = minX;
                     }
-                    if (bottomAxis.Maximum < maxX)
+                    if (double.IsNaN(bottomAxis.Maximum) || bottomAxis.Maximum < maxX)
                     {
                         bottomAxis.Maximum = maxX;
                     }
-                    if (leftAxis.Minimum > minY)
+                    if (double.IsNaN(leftAxis.Minimum) || leftAxis.Minimum > minY)
                     {
                         leftAxis.Minimum = minY;
                     }
-                    if (leftAxis.Maximum < maxY)
+                    if (double.IsNaN(leftAxis.Maximum) || leftAxis.Maximum < maxY)
                     {
                         leftAxis.Maximum = maxY;
                     }
@@ -375,6 +375,7 @@ namespace PrineFen.ViewModel
         {
             base.Cleanup();
             analysisReadTimer.Dispose();
+            debuggerViewModel.SelectedCommunicator.Communicator.ConnectionChanged -= Communicator_ConnectionChanged;
         }
 
         #endregion

@@ -502,9 +502,8 @@ namespace PrineFen.ViewModel
 				var undoValue = Parameter.CurrentValue;
 				Parameter.CurrentValue = result;
 				UpdateValueEditor();
-				// Both values are typed object, so this compares references. Only the very same
-				// object skips the undo step.
-				if (undoValue == Parameter.CurrentValue)
+				// Values are compared by Equals, so typing the value already held records no undo step.
+				if (Equals(undoValue, Parameter.CurrentValue))
 					return;
 
 				addCommandAction.Invoke(new ParameterUndoCommand(this, undoValue, Parameter.CurrentValue));
