@@ -152,11 +152,9 @@ namespace PrineFen.PortControllers
                     logger.Debug("Кол-во байт к прочтению: " + bytesToRead);
 
                     if (bytesToRead + progress > resultBytes.Length)
-						_comPort.ReadExisting(); // extra bytes...
-                    else
-						_comPort.Read(resultBytes, progress, bytesToRead);
+						bytesToRead = resultBytes.Length - progress; // extra bytes are dropped before the next request
 
-                    progress += bytesToRead;
+                    progress += _comPort.Read(resultBytes, progress, bytesToRead);
 
                     logger.Debug("Байт прочитано: " + progress);
 
@@ -183,6 +181,9 @@ namespace PrineFen.PortControllers
                         }
 
                         logger.Debug("Error response: " + sb);
+
+                        if (progress >= resultBytes.Length)
+                            break; //error message is accepted
                     }
                 }
 
@@ -191,6 +192,7 @@ namespace PrineFen.PortControllers
             catch (Exception ex)
             {
                 logger.Debug(ex);
+                resultBytes = null;
             }
             return resultBytes;
         }
@@ -259,7 +261,7 @@ namespace PrineFen.PortControllers
                     var mRegPath = "HKEY_LOCAL_MACHINE\\System\\CurrentControlSet\\Enum\\"
                         + mDevId + "\\Device Parameters"; // Путь к параметрам устройства, где будем искать имя порта
                     // Может быть и не в Device Parameters, а может и вообще не быть, проверяем!!!
-                    string devParam = Registry.GetValue(mRegPath, "PortName", "").ToString();
+                    string devParam = Registry.GetValue(mRegPath, "PortName", "")?.ToString() ?? "";
 
                     var ind = desc.IndexOf(" (COM", StringComparison.Ordinal); // Отсекаем от имени порта хвост
                     if (ind > 0) desc = desc.Substring(0, ind); // " (COM1)", в полном имени порта он не нужен.

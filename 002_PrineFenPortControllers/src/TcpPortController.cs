@@ -169,10 +169,14 @@ namespace PrineFen.PortControllers
 								break; //error message is accepted
 						}
 					} while (received > 0);
+
+					if (progress < resultBytes.Length)
+						resultBytes = null; //connection closed before the full message
 				}
 				catch (Exception ex)
 				{
 					logger.Error(ex);
+					resultBytes = null;
 				}
 			}
 

@@ -126,7 +126,7 @@ namespace PrineFen.Communicators.CommunicatorBase
             }
 
             var groups = RegistersSplitter.SplitRegisters(
-                allRegisters.Select(register => new RegisterInfo(register.Address, register.Size, register.Content, register.AccessMode)).ToList(),
+                suitableRegisters.Select(register => new RegisterInfo(register.Address, register.Size, register.Content, register.AccessMode)).ToList(),
                 MaxReadWriteByteLength,
                 false);
 
@@ -288,11 +288,12 @@ namespace PrineFen.Communicators.CommunicatorBase
         {
             while (isHandleQueue)
             {
+                CommunicatorQueueTask queueData = null;
                 try
                 {
                     while (synchPriorityTaskQueue.Count > 0)
                     {
-                        var queueData = synchPriorityTaskQueue.Dequeue();
+                        queueData = synchPriorityTaskQueue.Dequeue();
 
                         var currentOperationNum = 0;
                         var allOperationsCount = queueData.Operations.Count();
@@ -305,6 +306,8 @@ namespace PrineFen.Communicators.CommunicatorBase
                             if (queueData.StateInfo.IsCancellationRequest || !IsConnected)
                             {
                                 queueData.StateInfo.State = ECommunicatorRequestState.Canceled;
+                                errorBuilder.Append(Resources.InterruptedConnection); // a lost connection ends the task in error unless it was cancelled
+                                haveError = true;
                                 break;
                             }
 
@@ -381,9 +384,26 @@ namespace PrineFen.Communicators.CommunicatorBase
                 catch (Exception ex)
                 {
                     logger.Error(ex);
+
+                    if (queueData?.StateInfo.State == ECommunicatorRequestState.InProcess)
+                    {
+                        queueData.StateInfo.ErrorMessage = ex.Message;
+                        try
+                        {
+                            queueData.StateInfo.State = ECommunicatorRequestState.CompleteWithError;
+                        }
+                        catch (Exception callbackEx)
+                        {
+                            logger.Error(callbackEx);
+                        }
+                    }
+
+                    continue; // the rest of the queue is served without waiting for the next request
                 }
                 eventWaitHandle.WaitOne();
             }
+
+            eventWaitHandle.Dispose();
         }
 
         /// <summary>
@@ -756,6 +776,7 @@ namespace PrineFen.Communicators.CommunicatorBase
 
             isHandleQueue = false;
             eventWaitHandle.Set();
+            testConnectionTimer.Dispose();
         }
     }
 }

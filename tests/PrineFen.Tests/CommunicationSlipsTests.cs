@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -8,6 +9,7 @@ using PrineFen.Communicators.CommunicatorBase;
 using PrineFen.Communicators.ModbusCommon;
 using PrineFen.Communicators.ModbusRtuOverTcpCommunicator;
 using PrineFen.Communicators.ModbusTcpCommunicator;
+using PrineFen.Interfaces.Communicators;
 using PrineFen.Interfaces.Configurations;
 using PrineFen.PortControllers;
 using PrineFen.XmlModuleConfigurationsProvider;
@@ -15,18 +17,72 @@ using Xunit;
 
 namespace PrineFen.Tests
 {
-    /// <summary>Slips of PLAN §8 in 002, 004 and 016, against a loopback peer that answers as the test says.</summary>
+    /// <summary>Slips of PLAN §8 and issue 20 in 002, 004, 013 and 016, against a loopback peer that answers as the test says.</summary>
     public class CommunicationSlipsTests
     {
         [Fact]
-        public void TcpPortControllerJoinsAReplyThatComesInTwoPieces()
+        public void TcpPortControllerJoinsAReplyThatComesInTwoPiecesAndGivesNullForACutOne()
         {
             var reply = RtuFrame(1, 3, 4, 0x11, 0x22, 0x33, 0x44);
-            using var peer = new Peer(false, request => new[] { reply.Take(4).ToArray(), reply.Skip(4).ToArray() });
-            using var port = new TcpPortController("127.0.0.1", peer.Port, 1000, 1000);
+            var calls = 0;
+            using var peer = new Peer(false, request => calls++ == 0 ? new[] { reply.Take(4).ToArray(), reply.Skip(4).ToArray() } : new[] { reply.Take(4).ToArray() });
+            using var port = new TcpPortController("127.0.0.1", peer.Port, 1000, 500);
             port.InitOrReconnect();
 
             Assert.Equal(reply, port.ExecuteCommand(ModbusRtuRequests.GetReadRequest(1, 0, 4)));
+            Assert.Null(port.ExecuteCommand(ModbusRtuRequests.GetReadRequest(1, 0, 4))); // the rest never comes
+        }
+
+        [Fact]
+        public void SerialPortControllerTakesAReplyFollowedByAnExtraByteAndGivesNullForACutOne()
+        {
+            var reply = RtuFrame(1, 3, 8, 1, 2, 3, 4, 5, 6, 7, 8);
+            using var pty = new PtyPair();
+            using var peer = new FileStream(pty.B, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 0);
+            using var port = new SerialPortController(pty.A, 19200, 500, 200);
+            port.InitOrReconnect();
+            new Thread(() =>
+            {
+                try
+                {
+                    var request = new byte[8];
+                    peer.ReadExactly(request);
+                    peer.Write(reply.Append((byte)0x55).ToArray());
+                    peer.ReadExactly(request);
+                    peer.Write(reply, 0, 5); // the rest never comes
+                }
+                catch (Exception)
+                {
+                    // the test is over
+                }
+            }) { IsBackground = true }.Start();
+
+            Assert.Equal(reply, port.ExecuteCommand(ModbusRtuRequests.GetReadRequest(1, 0, 8)));
+            Assert.Null(port.ExecuteCommand(ModbusRtuRequests.GetReadRequest(1, 0, 8)));
+        }
+
+        [Fact]
+        public void ATaskEndsInErrorWhenItsRequestThrowsOrTheConnectionIsLostMidway()
+        {
+            foreach (var lostMidway in new[] { false, true })
+            {
+                using var communicator = new StandInCommunicator();
+                communicator.Answer = () => lostMidway ? Disconnected(communicator) : throw new IOException("the port is gone");
+                Connect(communicator);
+                // two registers far apart: two requests
+                var registers = new[] { new XmlRegister(0, false, 2, ERegisterAccessMode.ReadWrite), new XmlRegister(400, false, 2, ERegisterAccessMode.ReadWrite) };
+
+                var callback = communicator.BeginRead(registers, ECommunicatorRequestPriority.Normal);
+
+                Assert.True(SpinWait.SpinUntil(() => callback.State == ECommunicatorRequestState.CompletedWithSuccess || callback.State == ECommunicatorRequestState.CompleteWithError, 5000));
+                Assert.Equal(ECommunicatorRequestState.CompleteWithError, callback.State);
+            }
+        }
+
+        private static byte[] Disconnected(CommunicatorBase communicator)
+        {
+            communicator.Disconnect();
+            return new byte[0];
         }
 
         [Fact]
@@ -93,6 +149,21 @@ namespace PrineFen.Tests
             frame[frame.Length - 2] = crc.High;
             frame[frame.Length - 1] = crc.Low;
             return frame;
+        }
+
+        /// <summary>A communicator whose port answers as the test says; every answer parses as a success.</summary>
+        private sealed class StandInCommunicator : CommunicatorBase
+        {
+            public Func<byte[]> Answer;
+            public override string Name => "stand-in";
+            public override int MaxReadWriteByteLength { get; set; } = 200;
+            protected override void DoConnection() { }
+            protected override void DoDisconnection() { }
+            protected override void DoTestConnection() { }
+            protected override void ParseResponseData(byte[] response, byte[] request, ParseResult requestResult) { }
+            protected override byte[] ExecuteSimpleRequest(ICommunicatorRequest request) => Answer();
+            protected override ICommunicatorRequest GetReadRequest(int address, int size) => ModbusRtuRequests.GetReadRequest(1, address, size);
+            protected override ICommunicatorRequest GetWriteRequest(int address, byte[] writeData, bool isCommand) => ModbusRtuRequests.GetWriteRequest(1, address, writeData, isCommand);
         }
 
         /// <summary>Loopback peer: reads each request (RTU FC03/FC08: 8 bytes; MBAP: header and length) and sends the answer's pieces 100 ms apart.</summary>

@@ -73,11 +73,13 @@ namespace PrineFen.Tests
                 // registers -> module
                 var setting = new XmlRegister(40, false, 4, ERegisterAccessMode.ReadWrite);
                 var other = new XmlRegister(44, false, 2, ERegisterAccessMode.WriteOnly);
+                var fixedOne = new XmlRegister(46, false, 2, ERegisterAccessMode.ReadOnly); // not sent
                 new byte[] { 1, 2, 3, 4 }.CopyTo(setting.Content, 0);
                 new byte[] { 5, 6 }.CopyTo(other.Content, 0);
-                var write = Run(done => communicator.BeginWrite(new IRegister[] { setting, other }, ECommunicatorRequestPriority.Normal, false, done));
+                new byte[] { 7, 8 }.CopyTo(fixedOne.Content, 0);
+                var write = Run(done => communicator.BeginWrite(new IRegister[] { setting, other, fixedOne }, ECommunicatorRequestPriority.Normal, false, done));
                 Assert.Equal(ECommunicatorRequestState.CompletedWithSuccess, write.State);
-                Assert.Equal(new ushort[] { 0x0201, 0x0403, 0x0605 }, device.Registers.Skip(20).Take(3));
+                Assert.Equal(new ushort[] { 0x0201, 0x0403, 0x0605, 0 }, device.Registers.Skip(20).Take(4));
 
                 var command = new XmlRegister(60, false, 2, ERegisterAccessMode.WriteOnly);
                 new byte[] { 0x11, 0x22 }.CopyTo(command.Content, 0);
