@@ -22,7 +22,7 @@ namespace PrineFen.Interfaces.Plugins
 
         protected virtual ResourceDictionary GetResourceDictionary()
         {
-            return null;
+            return new ResourceDictionary();
         }
 
         /// <summary>

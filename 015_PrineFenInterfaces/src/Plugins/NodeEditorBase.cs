@@ -120,7 +120,7 @@ namespace PrineFen.Interfaces.Plugins
         /// <returns>Группа ресурсов</returns>
         protected virtual ResourceDictionary GetResourceDictionary()
         {
-            return null;
+            return new ResourceDictionary();
         }
 
         /// <summary>
