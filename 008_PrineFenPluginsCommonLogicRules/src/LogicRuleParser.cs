@@ -200,6 +200,8 @@ namespace PrineFen.Plugins.Common.LogicRules
           return Variable.EType.MemoryCycle;
         case (int) SymbolConstants.SYMBOL_MemoryGlobal: // memoryGlobal
           return Variable.EType.MemoryGlobal;
+        case (int) SymbolConstants.SYMBOL_MemoryLocal: // localMemory
+          return Variable.EType.MemoryPort;
         case (int) SymbolConstants.SYMBOL_MemorySetPC: // memorySetPC
           return Variable.EType.MemorySetPC;
         case (int) SymbolConstants.SYMBOL_StatusFrequency: // statusFrequency
@@ -274,6 +276,8 @@ namespace PrineFen.Plugins.Common.LogicRules
         case (int) RuleConstants.RULE_IDENTIFIER_MemoryGlobal: // IDENTIFIER ::= 'memoryGlobal'  
           return CreateObject(token.Tokens[0]);
         case (int) RuleConstants.RULE_IDENTIFIER_MemoryCycle: // IDENTIFIER ::= 'memoryCycle'  
+          return CreateObject(token.Tokens[0]);
+        case (int) RuleConstants.RULE_IDENTIFIER_MemoryLocal: // IDENTIFIER ::= 'localMemory'  
           return CreateObject(token.Tokens[0]);
         case (int) RuleConstants.RULE_IDENTIFIER_StatusFrequency: // IDENTIFIER ::= 'statusFrequency'  
           return CreateObject(token.Tokens[0]);

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using PrineFen.Plugins.Common.LogicRules;
 using PrineFen.Plugins.Common.LogicRules.Expressions;
 using Xunit;
@@ -66,6 +68,15 @@ namespace PrineFen.Tests
         public void NegationBindsTighterThanAndWhichBindsTighterThanOrAndXor(string rule, string tree)
         {
             Assert.Equal(tree, Tree(NewParser().Parse(rule)));
+        }
+
+        [Fact]
+        public void LocalMemoryIdentifierBuildsAVariableWhereTheGrammarGivesItAText()
+        {
+            var grammar = new StreamReader(typeof(LogicRuleParser).Assembly.GetManifestResourceStream("PrineFen.Plugins.Common.LogicRules.LogicRules.grm")).ReadToEnd();
+            var parser = new LogicRuleParser(new MemoryStream(Encoding.UTF8.GetBytes(grammar.Replace("\nlocalMemory", "\nlocalMemory = 'memLOC'"))));
+
+            Assert.Equal("Assign(MemoryPort.2,MemoryGlobal.1)", Tree(parser.Parse("memLOC.2 -> memGL.1")));
         }
 
         [Fact]
