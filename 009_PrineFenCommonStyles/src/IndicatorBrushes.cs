@@ -11,27 +11,27 @@ namespace PrineFen.Common.Styles
 
         public static Brush GetRedRadialBrush(Dispatcher dispatcher = null)
         {
-            return _getBrush( "RedRadialBrush", null );
+            return _getBrush( "RedRadialBrush", dispatcher );
         }
 
         public static Brush GetGreenRadialBrush(Dispatcher dispatcher = null)
         {
-            return _getBrush("GreenRadialBrush", null);
+            return _getBrush("GreenRadialBrush", dispatcher);
         }
 
         public static Brush GetGrayRadialBrush(Dispatcher dispatcher = null)
         {
-            return _getBrush("GrayRadialBrush", null);
+            return _getBrush("GrayRadialBrush", dispatcher);
         }
 
         public static Brush GetOrangeRadialBrush(Dispatcher dispatcher = null)
         {
-            return _getBrush( "OrangeRadialBrush", null);
+            return _getBrush( "OrangeRadialBrush", dispatcher);
         }
 
         public static Brush GetGhostWhiteRadialBrush(Dispatcher dispatcher = null)
         {
-            return _getBrush("GhostWhiteRadialBrush", null);
+            return _getBrush("GhostWhiteRadialBrush", dispatcher);
         }
 
         private static Brush _getBrush( string brushName, Dispatcher dispatcher = null )

@@ -96,6 +96,7 @@ namespace PrineFen.Common.Styles
                         MinWidth = 40
                     } );
                 }
+                _updateButtonsVisibility();
             };
             _updateButtonsVisibility();
         }
