@@ -108,7 +108,7 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser
                                 {
                                     Address = "0014", DataType = "Float", Description = Properties.Resources.SensorCurrent
                                 });
-                        group3.Add(
+                        block.Items.Add(
                             new Header
                                 {
                                     HorizontalAlignment = HorizontalAlignment.Center, 

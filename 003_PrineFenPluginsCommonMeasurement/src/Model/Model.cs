@@ -124,7 +124,7 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser.Model
                     }
                     else
                     {
-                        item.Address = (int.Parse(item.Address, NumberStyles.AllowHexSpecifier) + currentAddressIncrement).ToString();
+                        item.Address = (ParseHexOrDecInt(item.Address) + currentAddressIncrement).ToString();
                         currentAddressIncrement += addressIncrement.Value;
                     }
 
@@ -162,7 +162,19 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser.Model
             }
             else if (Item is Array)
             {
-                result.AddRange(((Array)Item).ParseToBlockItems());
+                int? currentAddressIncrement = (addressIncrement == null ? null : (int?)0);
+
+                for (var i = 0; i < count; i++)
+                {
+                    result.AddRange(ParseItems(new List<Item> { Item }, currentVar1Start, currentVar2Start, currentVar3Start, currentAddressIncrement));
+
+                    if (addressIncrement != null)
+                        currentAddressIncrement += addressIncrement;
+
+                    currentVar1Start = currentVar1Start + currentVar1Step;
+                    currentVar2Start = currentVar2Start + currentVar2Step;
+                    currentVar3Start = currentVar3Start + currentVar3Step;
+                }
             }
             else if (Item is StackPanel)
             {
@@ -217,7 +229,7 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser.Model
                     }
                     else
                     {
-                        newItem.Address = (Int32.Parse(newItem.Address, System.Globalization.NumberStyles.AllowHexSpecifier) + currentAddressIncrement).ToString();
+                        newItem.Address = (ParseHexOrDecInt(newItem.Address) + currentAddressIncrement).ToString();
                     }
 
                     result.Add(newItem);
@@ -233,9 +245,21 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser.Model
 
                     result.Add(newItem);
                 }
+                else if (item is Block)
+                {
+                    var newItem = new Block()
+                    {
+                        HorizontalAlignment = ((Block)item).HorizontalAlignment,
+                        MinWidth = ((Block)item).MinWidth,
+                        MaxWidth = ((Block)item).MaxWidth,
+                        Items = ParseItems(((Block)item).Items, var1, var2, var3, currentAddressIncrement),
+                    };
+
+                    result.Add(newItem);
+                }
                 else if (item is Array)
                 {
-                    result.AddRange(((Array)item).ParseToBlockItems());
+                    result.AddRange(ParseItems(((Array)item).ParseToBlockItems(), var1, var2, var3, currentAddressIncrement));
                 }
             }
 
