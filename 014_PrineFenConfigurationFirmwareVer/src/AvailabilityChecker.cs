@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using PrineFen.Interfaces;
 
 namespace PrineFen.ConfigurationFirmwareVersionsComparer
@@ -15,23 +16,23 @@ namespace PrineFen.ConfigurationFirmwareVersionsComparer
             if (string.IsNullOrEmpty(stringRules))
                 return;
 
-            var rules = stringRules.Replace('.', ',');
+            var rules = stringRules.ToLower().Replace(',', '.');
 
             var splitted = rules.Split(';');
             foreach (var rule in splitted)
             {
                 if (rule.ToLower().Contains("lt") && !rule.ToLower().Contains("lte"))
-                    Rules.Add(new CompareRule(CompareOperator.Lt, Convert.ToDouble(rule.Replace("lt", ""))));
+                    Rules.Add(new CompareRule(CompareOperator.Lt, Convert.ToDouble(rule.Replace("lt", ""), CultureInfo.InvariantCulture)));
 
                 if (rule.ToLower().Contains("lte"))
-                    Rules.Add(new CompareRule(CompareOperator.Lte, Convert.ToDouble(rule.Replace("lte", ""))));
+                    Rules.Add(new CompareRule(CompareOperator.Lte, Convert.ToDouble(rule.Replace("lte", ""), CultureInfo.InvariantCulture)));
 
 
                 if (rule.ToLower().Contains("gt") && !rule.ToLower().Contains("gte"))
-                    Rules.Add(new CompareRule(CompareOperator.Gt, Convert.ToDouble(rule.Replace("gt", ""))));
+                    Rules.Add(new CompareRule(CompareOperator.Gt, Convert.ToDouble(rule.Replace("gt", ""), CultureInfo.InvariantCulture)));
 
                 if (rule.ToLower().Contains("gte"))
-                    Rules.Add(new CompareRule(CompareOperator.Gte, Convert.ToDouble(rule.Replace("gte", ""))));
+                    Rules.Add(new CompareRule(CompareOperator.Gte, Convert.ToDouble(rule.Replace("gte", ""), CultureInfo.InvariantCulture)));
             }
         }
 

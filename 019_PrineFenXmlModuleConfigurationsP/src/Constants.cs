@@ -461,7 +461,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 parameterGroups.InternalParentGroup.InternalChildGroups.Remove(parameterGroups);
             }
             else
-                parameterGroups.InternalChildGroups.ForEach(SplitColumnTableGuiNodeIfRequired);
+                parameterGroups.InternalChildGroups.ToList().ForEach(SplitColumnTableGuiNodeIfRequired);
         }
 
         private static void SetFirmWareParameters(ModuleConfiguration configurationResult)

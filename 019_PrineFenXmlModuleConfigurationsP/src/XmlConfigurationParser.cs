@@ -542,7 +542,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 }
 
                 // Проверяем, а вдруг, это логический параметр аварий или номер модуля
-                var trimmedUppedTag = tag.Trim(' ').ToUpper();
+                var trimmedUppedTag = tag?.Trim(' ').ToUpper();
 
                 if (trimmedUppedTag == configuration.InternalAlarmLogicTagName)
                     configuration.InternalAlarmLogicParameter = result;
@@ -602,7 +602,8 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                     FirmWareAvailabilityChecker = param.FirmWareAvailabilityChecker,
                     Format = param.Format,
                     SeparatorGroupName = param.SeparatorGroupName,
-                    ImmediateWrite = param.ImmediateWrite
+                    ImmediateWrite = param.ImmediateWrite,
+                    IsPrivateWriteAccess = param.IsPrivateWriteAccess
                 };
                 group.InternalParameters.Add(newParam);
             }
@@ -875,7 +876,8 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                                     Description = parameter.Description,
                                     IsRefreshing = parameter.IsRefreshing,
                                     SeparatorGroupName = parameter.SeparatorGroupName,
-                                    ImmediateWrite = parameter.ImmediateWrite
+                                    ImmediateWrite = parameter.ImmediateWrite,
+                                    IsPrivateWriteAccess = parameter.IsPrivateWriteAccess
                                 };
 
                             collection.Add(newParam);
@@ -910,7 +912,8 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                                         AdditionalInfo = paramTemplate.AdditionalInfo,
                                         IsRefreshing = paramTemplate.IsRefreshing,
                                         SeparatorGroupName = paramTemplate.SeparatorGroupName,
-                                        ImmediateWrite = paramTemplate.ImmediateWrite
+                                        ImmediateWrite = paramTemplate.ImmediateWrite,
+                                        IsPrivateWriteAccess = paramTemplate.IsPrivateWriteAccess
                                     }))
                                 {
                                     collection.Add(param);
@@ -960,6 +963,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                                     param.IsRefreshing = paramTemplate.IsRefreshing;
                                     param.SeparatorGroupName = paramTemplate.SeparatorGroupName;
                                     param.ImmediateWrite = paramTemplate.ImmediateWrite;
+                                    param.IsPrivateWriteAccess = paramTemplate.IsPrivateWriteAccess;
 
                                     childGroup.InternalParameters.Add(param);
                                 }

@@ -74,7 +74,11 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                        ModuleValue = ModuleValue,
                        CurrentValueString = CurrentValueString,
                        CurrentValue = CurrentValue,
-                       TagsPath = TagsPath
+                       TagsPath = TagsPath,
+                       // after CurrentValue, so the copy commits nothing; the register field, so it does not listen to it
+                       DataType = DataType,
+                       register = register,
+                       Format = Format
                    };
 
         }

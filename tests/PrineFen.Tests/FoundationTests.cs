@@ -39,6 +39,21 @@ namespace PrineFen.Tests
             Assert.False(checker.Check(300));
             Assert.True(new AvailabilityChecker("").Check(1));
             Assert.Throws<System.FormatException>(() => new AvailabilityChecker("gteabc"));
+
+            // a fractional bound reads the same under a comma and a dot culture
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                foreach (var name in new[] { "ru-RU", "en-US", "" })
+                {
+                    System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name);
+                    Assert.Equal((false, true, false), (new AvailabilityChecker("gte2.5;lt3").Check(2.4), new AvailabilityChecker("gte2.5;lt3").Check(2.5), new AvailabilityChecker("gte2,5;lt3").Check(3)));
+                }
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -90,6 +90,13 @@ namespace PrineFen.Tests
             return layout.ParametersGroup.GetAllParametersFromParameterGroup().ToDictionary(x => x.Tag);
         }
 
+        private static ModuleConfiguration ParseSampleWith(string text, string replacement)
+        {
+            var path = Path.Combine(NewFolder(), "SampleModule.xml");
+            File.WriteAllText(path, File.ReadAllText(SamplePath).Replace(text, replacement));
+            return Parse(path);
+        }
+
         private static string NewFolder()
         {
             var dir = Path.Combine(Path.GetTempPath(), "prinefen-" + Guid.NewGuid().ToString("N"));
@@ -149,6 +156,49 @@ namespace PrineFen.Tests
         }
 
         [Fact]
+        public void SplitTableArrayAndUntaggedItemParseAndKeepPrivateWriteAccess()
+        {
+            var layout = ParseSampleWith("      <Commands>", @"      <PropertyArray Length=""2"" StartIndex=""0"" Step=""1"">
+        <Item Visible=""true"" Refresh=""false"" ImmediateWrite=""false"" PrivateWriteAccess=""true"">
+          <Name>Array {0}</Name>
+          <Tag>A{0}</Tag>
+          <Register Address=""7"" Offset=""0"" AccessMode=""ReadWrite"" Type=""u16""/>
+        </Item>
+      </PropertyArray>
+      <PropertyCategory Title=""Table"" Tag=""TBL"" GuiNode=""Table"" TableView=""NodesAsColumns"" SplitColumnsNumber=""2"" SplitColumnsView=""Auto"" SkipGlobalCommands=""false"" DisplayMode=""All"" PCVisible=""true"" PrivateWriteAccess=""true"" PrivateVisibleOnly=""false"" Refresh=""false"">
+        <PropertyTable TableView=""NodesAsColumns"" SplitColumnsView=""Auto"" Refresh=""false"">
+          <Column ColumnName=""C1"" Tag=""C1"" Address=""0x40""/>
+          <Column ColumnName=""C2"" Tag=""C2"" Address=""0x42""/>
+          <Column ColumnName=""C3"" Tag=""C3"" Address=""0x44""/>
+          <StructItem TableView=""Auto"">
+            <Item Visible=""true"" Refresh=""false"" ImmediateWrite=""false"" PrivateWriteAccess=""false"">
+              <Name>Value</Name>
+              <Register Address=""0"" Offset=""0"" AccessMode=""ReadWrite"" Type=""u16""/>
+            </Item>
+          </StructItem>
+        </PropertyTable>
+      </PropertyCategory>
+      <Commands>");
+            var set = layout.ParametersGroup.ChildGroups.First();
+
+            Assert.Equal(new[] { "ROOT.SET.TBL_1_2", "ROOT.SET.TBL_3" }, set.ChildGroups.Select(g => g.TagsPath));
+            // the table's column copies and the array's items keep their private write access
+            Assert.Equal(new[] { true, true, true }, set.ChildGroups.SelectMany(g => g.ChildGroups).Select(c => c.Parameters.Single().IsPrivateWriteAccess));
+            Assert.Equal(new[] { true, true }, set.Parameters.Where(x => x.Name.StartsWith("Array")).Select(x => x.IsPrivateWriteAccess));
+        }
+
+        [Fact]
+        public void VersionWithoutTheRootGroupFiltersToNoGroupsOrCommands()
+        {
+            var layout = ParseSampleWith(@"Tag=""ROOT""", @"Tag=""ROOT"" FirmWareVisibility=""gte200""");
+
+            var old = layout.FilterByFirmwareVersion(layout.FirmwareVersions.First());
+            Assert.Null(old.ParametersGroup);
+            Assert.Empty(old.ModuleCommands);
+            Assert.Empty(old.ReportGroups);
+        }
+
+        [Fact]
         public void FormatNumbersParseUnderRussianNumberSettings()
         {
             var culture = CultureInfo.CurrentCulture;
@@ -180,6 +230,8 @@ namespace PrineFen.Tests
             Assert.Equal((-12.5).ToString("0.0"), types["s16"].ConvertToString((short)-125, p["LIMIT"].Format));
             Assert.Equal((short)40, types["s16"].Parse("4", p["LIMIT"].Format));
             Assert.Equal(1.25.ToString("0.00"), p["PRESSURE"].ToString());
+            var saved = (XmlParameter)((XmlParameter)p["PRESSURE"]).Clone(); // as a saved-settings snapshot
+            Assert.Equal((1.25.ToString("0.00"), false), (saved.ToString(), saved.ModuleValueIsNotEqualCurrentValue));
             Assert.False(types["float"].TryParse("11", p["PRESSURE"].Format, out _));
             var floatBytes = new byte[4];
             types["float"].CommitValue(2.5f, floatBytes, 0);

@@ -69,14 +69,14 @@ namespace PrineFen.XmlModuleConfigurationsProvider.Entities
             if (!FilterByVersionParametersGroup(version, InternalParameterGroup, ret.InternalParameterGroup))
                 ret.InternalParameterGroup = null;
 
-            foreach (var command in InternalModuleCommandsDict.Values.Select(command => FilterCommand(version, (XmlModuleCommand)command)).Where(filteredCommand => filteredCommand != null).Where(filteredCommand => ret.ParametersGroup.ParameterGroupIsContainsObjectWithTag(filteredCommand.TagsPath)))
+            foreach (var command in InternalModuleCommandsDict.Values.Select(command => FilterCommand(version, (XmlModuleCommand)command)).Where(filteredCommand => filteredCommand != null).Where(filteredCommand => ret.ParametersGroup != null && ret.ParametersGroup.ParameterGroupIsContainsObjectWithTag(filteredCommand.TagsPath)))
                 ret.InternalModuleCommandsDict.Add(command.Tag, command);
 
 
             foreach (var reportGroup in
                 from src in InternalReportGroups
                 let dest = new XmlParameterGroup()
-                where ret.ParametersGroup.ParameterGroupIsContainsObjectWithTag(src.TagsPath) &&
+                where ret.ParametersGroup != null && ret.ParametersGroup.ParameterGroupIsContainsObjectWithTag(src.TagsPath) &&
                       FilterByVersionParametersGroup(version, src, dest)
                 select dest)
             {

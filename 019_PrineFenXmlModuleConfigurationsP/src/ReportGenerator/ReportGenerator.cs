@@ -31,11 +31,11 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
                     XmlConfigurationsProvider.CountCharacters(xmlConfig.InternalParameterGroup);
                     foreach (var reportGroup in xmlConfig.InternalReportGroups)
                         XmlConfigurationsProvider.CountCharacters(reportGroup);
+                    var pdfGenerator = new PdfReport();
+                    state.CancelEvent += () => pdfGenerator.IsCanceled = true;
                     // Генератор работает в отдельном потоке:
                     Task.Factory.StartNew(() =>
                     {
-                        var pdfGenerator = new PdfReport();
-                        state.CancelEvent += () => pdfGenerator.IsCanceled = true;
                         try
                         {
                             string moduleNumber = null;
