@@ -33,12 +33,12 @@ namespace PrineFen.Communicators.ModbusRTUCommunicator
                     break;
                 }
             }
-            if (string.IsNullOrEmpty(communicator.ComPortName))
+            if (SelectedComPortName == null)
             {
                 if (ComPortInfos.Any())
                     SelectedComPortName = ComPortInfos[0];
             }
-            SelectedAddress = (ParseAddress(Settings.Default.LastAddress)).HasValue ? (Settings.Default.LastAddress) : "1 (0x01)";
+            SelectedAddress = (Settings.Default.LastAddress?.Contains("0x") == true && (ParseAddress(Settings.Default.LastAddress)).HasValue) ? (Settings.Default.LastAddress) : "1 (0x01)";
 
             if ((Settings.Default.LastSpeed != null) &&
                 int.TryParse(Settings.Default.LastSpeed, out var result))

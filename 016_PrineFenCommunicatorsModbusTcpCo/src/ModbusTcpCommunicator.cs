@@ -256,7 +256,7 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
             communicator.IpAddress = Properties.Settings.Default.LastIpAddress ?? "127.0.0.1";
             communicator.IpPort = Properties.Settings.Default.LastIpPort;
 
-            SelectedAddress = ParseAddress(Properties.Settings.Default.LastAddress) != null
+            SelectedAddress = Properties.Settings.Default.LastAddress?.Contains("0x") == true && ParseAddress(Properties.Settings.Default.LastAddress) != null
                 ? Properties.Settings.Default.LastAddress
                 : "1 (0x01)";
         }

@@ -84,6 +84,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
          _Writer.Write(
              @"
 </head>
+<body>
 ");
 
          AddHeading("Параметры настройки модуля " + ModuleName, 1);
