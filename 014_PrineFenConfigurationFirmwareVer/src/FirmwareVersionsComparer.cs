@@ -28,8 +28,8 @@ namespace PrineFen.ConfigurationFirmwareVersionsComparer
             var oldConfigurationVersionParams = moduleLayout.FilterByFirmwareVersion(oldVersion);
             var newConfigurationVersionParams = moduleLayout.FilterByFirmwareVersion(newVersion);
 
-            var oldParameters = oldConfigurationVersionParams.ParametersGroup.GetAllParametersFromParameterGroup();
-            var newParameters = newConfigurationVersionParams.ParametersGroup.GetAllParametersFromParameterGroup();
+            var oldParameters = oldConfigurationVersionParams.ParametersGroup?.GetAllParametersFromParameterGroup() ?? new List<IParameter>();
+            var newParameters = newConfigurationVersionParams.ParametersGroup?.GetAllParametersFromParameterGroup() ?? new List<IParameter>();
 
 
             var compareResult = new FirmwareVersionsCompareResult(oldVersion, newVersion);
@@ -37,8 +37,8 @@ namespace PrineFen.ConfigurationFirmwareVersionsComparer
             FillParametersChanges(oldParameters, newParameters, compareResult);
 
 
-            FillCommandsChanges(oldConfigurationVersionParams.ParametersGroup.GetAllCommandsFromParameterGroup(),
-                newConfigurationVersionParams.ParametersGroup.GetAllCommandsFromParameterGroup(), compareResult);
+            FillCommandsChanges(oldConfigurationVersionParams.ParametersGroup?.GetAllCommandsFromParameterGroup() ?? new List<IModuleCommand>(),
+                newConfigurationVersionParams.ParametersGroup?.GetAllCommandsFromParameterGroup() ?? new List<IModuleCommand>(), compareResult);
 
 
             return compareResult;

@@ -196,6 +196,9 @@ namespace PrineFen.Tests
             Assert.Null(old.ParametersGroup);
             Assert.Empty(old.ModuleCommands);
             Assert.Empty(old.ReportGroups);
+            var comparer = new FirmwareVersionsComparer();
+            comparer.SetConfiguration(layout);
+            Assert.Equal(8, comparer.Compare(layout.FirmwareVersions.First(), layout.FirmwareVersions.Last()).NewParameters.Count);
         }
 
         [Fact]
