@@ -692,11 +692,11 @@ namespace PrineFen.ViewModel
         public void Dispose()
         {
             
-            SelectedCommunicator.Communicator.Dispose();
+            SelectedCommunicator?.Communicator.Dispose();
 
             alarmLogicTimer.Change(-1, -1);
             alarmLogicTimer.Dispose();
-            LogWindow.UnregisterCommunicationLogger(selectedCommunicator.Communicator);
+            LogWindow.UnregisterCommunicationLogger(selectedCommunicator?.Communicator);
         }
 
         /// <summary>
