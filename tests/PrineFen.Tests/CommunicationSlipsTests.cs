@@ -17,7 +17,7 @@ using Xunit;
 
 namespace PrineFen.Tests
 {
-    /// <summary>Slips of PLAN §8 and issue 20 in 002, 004, 013 and 016, against a loopback peer that answers as the test says.</summary>
+    /// <summary>Slips in the port controllers, the Modbus requests, the communicator base and the Modbus TCP communicator, against a loopback peer that answers as the test says.</summary>
     public class CommunicationSlipsTests
     {
         [Fact]

@@ -16,7 +16,7 @@ using Xunit;
 namespace PrineFen.Tests
 {
     /// <summary>
-    /// Settings files and the saving-groups dialog of the configuration screens (010).
+    /// Settings files and the saving-groups dialog of the configuration screens.
     /// XmlConfigurationsStorage cannot be JIT-compiled on Linux (its methods call WinForms dialogs and
     /// IVisualController.ShowMessageBox with WPF types), so the file is written here by the steps of its
     /// save handler (XmlConfigurationsStorage.cs:87-136) and read by those of DeserializeFileToSavingContainer

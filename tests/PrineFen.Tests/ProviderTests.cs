@@ -23,7 +23,7 @@ using Xunit;
 namespace PrineFen.Tests
 {
     /// <summary>
-    /// The XML provider (019) and the data types (022) on Data/SampleModule.xml.
+    /// The XML provider and the data types on Data/SampleModule.xml.
     /// XmlConfigurationsProvider.GetModuleLayout cannot be JIT-compiled on Linux (its catch calls
     /// IVisualController.ShowMessageBox with WPF types), so Parse below runs its steps in its order:
     /// the same reader settings and schema, the XmlConfigurationParser methods it dispatches to, then its
