@@ -104,7 +104,7 @@ namespace PrineFen.PortControllers
         /// <returns>null if socket io error</returns>
         public byte[] ExecuteCommand(PortControllerRequestBase requestCommand)
         {
-	        var resultBytes = (byte[])null;
+	        byte[] resultBytes = null;
 
 			if (IsConnected)
             {
