@@ -38,7 +38,7 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser
                                     Iterations = "4",
                                     Item = block
                                 });
-                        var group3 = new List<Item>
+                        var channelGroup = new List<Item>
                                          {
                                              new Header
                                                  {
@@ -55,7 +55,7 @@ namespace PrineFen.Plugins.Common.MeasurementsBrowser
                                                      }
                                          };
                         block.Items.Add(
-                            new StackPanel { HorizontalAlignment = HorizontalAlignment.Stretch, Items = group3 });
+                            new StackPanel { HorizontalAlignment = HorizontalAlignment.Stretch, Items = channelGroup });
                         block.Items.Add(
                             new Header
                                 {
