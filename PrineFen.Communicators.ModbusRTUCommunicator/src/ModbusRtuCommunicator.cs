@@ -169,22 +169,22 @@ namespace PrineFen.Communicators.ModbusRTUCommunicator
         /// </summary>
         private byte[] GetMissingByteWriteData(int address, byte[] sourceWriteData)
         {
-            var sysDataData = sourceWriteData;
-            if (sourceWriteData.Length % 2 == 0) return sysDataData;
+            var writeData = sourceWriteData;
+            if (sourceWriteData.Length % 2 == 0) return writeData;
 
-            var sysRequest = (ModbusRtuRequest)GetReadRequest(address + sourceWriteData.Length - 1, 1);
-            var sysResponse = PortController.ExecuteCommand(sysRequest);
-            var sysResult = new ParseResult();
-            ParseResponseData(sysResponse, sysRequest.Data, sysResult);
+            var readRequest = (ModbusRtuRequest)GetReadRequest(address + sourceWriteData.Length - 1, 1);
+            var readResponse = PortController.ExecuteCommand(readRequest);
+            var readResult = new ParseResult();
+            ParseResponseData(readResponse, readRequest.Data, readResult);
 
-            if (sysResult.IsSuccess && sysResult.ReadData != null && sysResult.ReadData.Length > 1)
+            if (readResult.IsSuccess && readResult.ReadData != null && readResult.ReadData.Length > 1)
             {
-                sysDataData = new byte[sourceWriteData.Length + 1];
-                Array.Copy(sourceWriteData, sysDataData, sourceWriteData.Length);
-                sysDataData[sysDataData.Length-1] = sysResult.ReadData[1];
+                writeData = new byte[sourceWriteData.Length + 1];
+                Array.Copy(sourceWriteData, writeData, sourceWriteData.Length);
+                writeData[writeData.Length-1] = readResult.ReadData[1];
             }
 
-            return sysDataData;
+            return writeData;
         }
 
         /// <summary>Возвращает строку с описанием ошибки по кодам запроса и ответа.</summary>
