@@ -85,8 +85,7 @@ namespace PrineFen.Communicators.ModbusRtuOverTcpCommunicator
 
         protected override void DoDisconnection()
         {
-            bool isConnected = PortController.IsConnected;
-            if (isConnected)
+            if (PortController.IsConnected)
                 PortController.Close();
         }
 
@@ -132,7 +131,7 @@ namespace PrineFen.Communicators.ModbusRtuOverTcpCommunicator
                 try
                 {
                     // 3 - Read Holding Registers Return.
-                    if (response[1] == 3)
+                    if (response[1] == (byte) EModbusFunctionCode.ReadHoldingRegisters)
                     {
                         // Payload is everything between the three header bytes and the two CRC
                         // bytes, e.g. a 9-byte response gives 4 data bytes.
@@ -219,16 +218,16 @@ namespace PrineFen.Communicators.ModbusRtuOverTcpCommunicator
             // unknown-function text.
             switch (request[1])
             {
-                case 3:
+                case (byte)EModbusFunctionCode.ReadHoldingRegisters:
                     sb.Append(Resources.ErrorMessageReading);
                     break;
-                case 6:
+                case (byte)EModbusFunctionCode.WriteSingleRegisters:
                     sb.Append(Resources.ErrorMessageCommand);
                     break;
-                case 8:
+                case (byte)EModbusFunctionCode.TestConnection:
                     sb.Append(Resources.ErrorMessageConnectionTest);
                     break;
-                case 16:
+                case (byte)EModbusFunctionCode.WriteMultipleRegisters:
                     sb.Append(Resources.ErrorMessageWriting);
                     break;
                 default:
