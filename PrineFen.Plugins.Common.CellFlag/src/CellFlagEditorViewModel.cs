@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using Localization = System.ComponentModel.LocalizableAttribute;
+using System.ComponentModel;
 using System.Windows;
 using CFP = PrineFen.Plugins.Common.CellFlag.Properties;
 using PrineFen.Interfaces.Plugins;
@@ -20,7 +20,7 @@ namespace PrineFen.Plugins.Common.CellFlag
             }
         }
 
-        [Localization(true)]
+        [Localizable(true)]
         public override string ReportValue
         {
             get
@@ -43,7 +43,7 @@ namespace PrineFen.Plugins.Common.CellFlag
 
         private bool? isChecked;
 
-        [Localization(true)]
+        [Localizable(true)]
         public bool? IsChecked
         {
             get
