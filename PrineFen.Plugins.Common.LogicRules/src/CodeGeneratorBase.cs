@@ -30,13 +30,13 @@ namespace PrineFen.Plugins.Common.LogicRules
     /// <param name="expression">accept expression</param>
     public virtual void Visit(BinaryExpression expression)
     {
-      bool flag1 = expression.LeftOperand.GetType() == typeof(Variable);
-      bool flag2 = expression.RightOperand.GetType() == typeof(Variable);
+      bool leftIsVariable = expression.LeftOperand.GetType() == typeof(Variable);
+      bool rightIsVariable = expression.RightOperand.GetType() == typeof(Variable);
 
-      if (flag1 & flag2)
+      if (leftIsVariable & rightIsVariable)
         MoveToReg();
 
-      if (flag2)
+      if (rightIsVariable)
       {
         // rightOperand is Variable
         expression.LeftOperand.Accept(this);
@@ -63,7 +63,7 @@ namespace PrineFen.Plugins.Common.LogicRules
       {
         // rightOperand isn't Variable
         expression.RightOperand.Accept(this);
-        if (flag1)
+        if (leftIsVariable)
         {
           // leftOperand is Variable
           switch (expression.Operation)
