@@ -131,8 +131,8 @@ namespace PrineFen.Plugins.Common.LogicRules
       while ((i < arInstructions.Length) && ((arInstructions[i] & (ushort) EMask.Action) >> ((int) EShift.Action) != (byte) EAction.EndOperation) &&
              ((arInstructions[i] & (ushort) EMask.Action) >> ((int) EShift.Action) != (byte) EAction.NoAction))
       {
-        action = (EAction) (byte) ((arInstructions[i] & (ushort) EMask.Action) >> ((int) EShift.Action));
-        operandType = (EData) (byte) ((arInstructions[i] & (ushort) EMask.Data) >> ((int) EShift.Data));
+        action = (EAction) ((arInstructions[i] & (ushort) EMask.Action) >> ((int) EShift.Action));
+        operandType = (EData) ((arInstructions[i] & (ushort) EMask.Data) >> ((int) EShift.Data));
         operandIndex = (byte) (arInstructions[i] & (ushort) EMask.Index);
 
         switch (action)
@@ -214,9 +214,9 @@ namespace PrineFen.Plugins.Common.LogicRules
         case EData.MemoryCycle:
           return string.Format("memCY.{0}", index);
         case EData.MemoryLocal:
-          var operand1 = '(' + stack.Peek() + ')';
+          var localOperand = '(' + stack.Peek() + ')';
           PullFromMemory();
-          return operand1;
+          return localOperand;
         case EData.StatusFrequency:
           return string.Format("stFREQ.{0}", index);
         case EData.StatusVariable:
