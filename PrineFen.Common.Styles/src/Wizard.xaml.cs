@@ -74,7 +74,7 @@ namespace PrineFen.Common.Styles
         {
             InitializeComponent();
             BackButton.Content = Properties.Resources.Back;
-            FinnishButton.Content = Properties.Resources.Finish;
+            FinishButton.Content = Properties.Resources.Finish;
             WizardPages = new ObservableCollection<WizardPage>();
 
             TabControl.FontSize = 14;
@@ -112,26 +112,26 @@ namespace PrineFen.Common.Styles
                 {
                     BackButton.Visibility = Visibility.Collapsed;
                     NextButton.Visibility = Visibility.Collapsed;
-                    FinnishButton.Visibility = Visibility.Visible;
+                    FinishButton.Visibility = Visibility.Visible;
                 }
                 else
                 {
                     BackButton.Visibility    = Visibility.Collapsed;
                     NextButton.Visibility    = Visibility.Visible;
-                    FinnishButton.Visibility = Visibility.Collapsed;
+                    FinishButton.Visibility = Visibility.Collapsed;
                 }
             }
             else if ( TabControl.SelectedIndex >= TabControl.Items.Count - 1 )
             {
                 BackButton.Visibility    = Visibility.Visible;
                 NextButton.Visibility    = Visibility.Collapsed;
-                FinnishButton.Visibility = Visibility.Visible;
+                FinishButton.Visibility = Visibility.Visible;
             }
             else if ((TabControl.SelectedIndex > 0) && (TabControl.SelectedIndex < TabControl.Items.Count - 1))
             {
                 BackButton.Visibility = Visibility.Visible;
                 NextButton.Visibility = Visibility.Visible;
-                FinnishButton.Visibility = Visibility.Collapsed;
+                FinishButton.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -151,7 +151,7 @@ namespace PrineFen.Common.Styles
             _updateButtonsVisibility();
         }
 
-        private void FinnishButton_OnClick(object sender, RoutedEventArgs e)
+        private void FinishButton_OnClick(object sender, RoutedEventArgs e)
         {
             if (this._onSelectedPageIndexChangedAndReturnIsCanceled(EMovePageIndexType.Finish, TabControl.SelectedIndex, 0)) return;
 
