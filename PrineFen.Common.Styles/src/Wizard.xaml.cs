@@ -102,7 +102,7 @@ namespace PrineFen.Common.Styles
         }
 
         /// <summary>
-        /// Блокировка/разберов кнопок
+        /// Блокировка/разблокировка кнопок
         /// </summary>
         private void _updateButtonsVisibility()
         {
