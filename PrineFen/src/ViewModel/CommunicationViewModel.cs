@@ -686,7 +686,7 @@ namespace PrineFen.ViewModel
         public WriteAndReadVerifierViewModel WriteAndReadVerifierViewModel { get; set; }
 
         /// <summary>
-        /// The timer is stopped with -1 (Timeout.Infinite) before disposal, so no further poll
+        /// The timer is stopped with Timeout.Infinite before disposal, so no further poll
         /// starts after the communicator is disposed.
         /// </summary>
         public void Dispose()
@@ -694,7 +694,7 @@ namespace PrineFen.ViewModel
             
             SelectedCommunicator?.Communicator.Dispose();
 
-            alarmLogicTimer.Change(-1, -1);
+            alarmLogicTimer.Change(Timeout.Infinite, Timeout.Infinite);
             alarmLogicTimer.Dispose();
             LogWindow.UnregisterCommunicationLogger(selectedCommunicator?.Communicator);
         }
@@ -772,7 +772,7 @@ namespace PrineFen.ViewModel
                 DisconnectVisibility = Visibility.Collapsed;
                 ConnectVisibility = Visibility.Visible;
                 ConnectingProcessVisibility = Visibility.Collapsed;
-                alarmLogicTimer.Change(-1, -1);
+                alarmLogicTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
                 // On disconnect every parameter's module value is compared with its current value
                 // again, and the firmware display is refreshed.

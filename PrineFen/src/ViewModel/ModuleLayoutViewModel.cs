@@ -97,7 +97,7 @@ namespace PrineFen.ViewModel
 
             this.FirmWareVersionDisplaySetVisibility();
 
-            this.refreshParametersTimer = new Timer(this.RefreshParametersTimerTick, null, -1, -1);
+            this.refreshParametersTimer = new Timer(this.RefreshParametersTimerTick, null, Timeout.Infinite, Timeout.Infinite);
 
             bool isSelected = false;
             SelectFirstParameterGroupWithParameters(this.ParameterGroupViewModel, ref isSelected);
@@ -976,7 +976,7 @@ namespace PrineFen.ViewModel
                 }
                 else
                 {
-                    this.refreshParametersTimer.Change(-1, -1);
+                    this.refreshParametersTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 }
             }
         }
@@ -1090,7 +1090,7 @@ namespace PrineFen.ViewModel
 
         public void StopRefreshParameters()
         {
-            this.refreshParametersTimer.Change(-1, -1);
+            this.refreshParametersTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         #endregion UpadateParameterValues

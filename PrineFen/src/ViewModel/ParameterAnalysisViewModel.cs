@@ -34,7 +34,7 @@ namespace PrineFen.ViewModel
         public ParameterAnalysisViewModel(ModuleDebuggerViewModel _debuggerViewModel)
         {
             debuggerViewModel = _debuggerViewModel;
-            analysisReadTimer = new Timer(AnalysisReadTimerCallback, null, -1, -1);
+            analysisReadTimer = new Timer(AnalysisReadTimerCallback, null, Timeout.Infinite, Timeout.Infinite);
             Parameters = new ObservableCollection<AnalyzeParameterViewModel>();
             Parameters.CollectionChanged += (s, e) => RaisePropertyChanged("EmptyParametersVisibility");
 
@@ -71,7 +71,7 @@ namespace PrineFen.ViewModel
 
             StopReadCommand = new RelayCommand(() =>
             {
-                analysisReadTimer.Change(-1, -1);
+                analysisReadTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 SetEnableControls(true);
             },()=>debuggerViewModel.SelectedCommunicator.Communicator.IsConnected);
 
