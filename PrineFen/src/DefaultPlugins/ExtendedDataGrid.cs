@@ -21,13 +21,12 @@ namespace PrineFen.DefaultPlugins
 
         protected virtual void OnScrollChanged(ScrollChangedEventArgs e)
         {
-            var dataGrid = this;
-            if (!dataGrid.IsGrouping || Math.Abs(e.HorizontalChange) <= float.Epsilon)
+            if (!IsGrouping || Math.Abs(e.HorizontalChange) <= float.Epsilon)
             {
                 return;
             }
 
-            TraverseVisualTree(dataGrid, e.HorizontalOffset);
+            TraverseVisualTree(this, e.HorizontalOffset);
         }
 
         public static void TraverseVisualTree(DependencyObject reference, double offset)

@@ -14,32 +14,31 @@ namespace PrineFen.ViewModel
 
         public ConfigurationFirmwareVersionsComparerViewModel(ModuleLayoutViewModel _model,IModuleLayout _configuration)
         {
-            var thisViewModel = this;
             configuration = _configuration;
             firmwareVersionsComparer = new FirmwareVersionsComparer();
             firmwareVersionsComparer.SetConfiguration(_configuration);
 
             ShowParameterCommand = new RelayCommand<IParameter>(p =>
             {
-                _model.SelectedFirmWareVersion = thisViewModel.CompareResult.NewParameters.Find(x=>x==p)==null
-                                                                                        ? thisViewModel.SelectedOldVersion
-                                                                                        : thisViewModel.SelectedNewVersion;
+                _model.SelectedFirmWareVersion = CompareResult.NewParameters.Find(x=>x==p)==null
+                                                                                        ? SelectedOldVersion
+                                                                                        : SelectedNewVersion;
 
                 _model.ParameterGroupViewModel.GetAllParameterViewModels(false).Find(x => x.Parameter == p).ShowAccent();
             });
 
             ShowParameterGroupCommand = new RelayCommand<IParameterGroup>(g =>
             {
-                _model.SelectedFirmWareVersion = thisViewModel.CompareResult.NewParameters.Find(x=>x.ParameterGroup==g)==null
-                                                                                        ? thisViewModel.SelectedOldVersion
-                                                                                        : thisViewModel.SelectedNewVersion;
+                _model.SelectedFirmWareVersion = CompareResult.NewParameters.Find(x=>x.ParameterGroup==g)==null
+                                                                                        ? SelectedOldVersion
+                                                                                        : SelectedNewVersion;
 
                 _model.ParameterGroupViewModel.GetAllGroupViewModels().Find(x => x.ParameterGroup.TagsPath == g.TagsPath).IsSelected = true;
             });
 
             Close = new RelayCommand(() =>
             {
-                thisViewModel.IsOpen = false;
+                IsOpen = false;
             });
 
            var versions= _configuration.FirmwareVersions.ToList();

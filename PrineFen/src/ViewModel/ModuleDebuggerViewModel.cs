@@ -153,7 +153,6 @@ namespace PrineFen.ViewModel
                 RaisePropertyChanged("StopBtnVisibility");
                 RaisePropertyChanged("ReadBtnVisibility");
                 isReadOrWriteNow = false;
-                isReadOrWriteNow = false;
             });
 
             WriteDataCommand = new RelayCommand(() =>

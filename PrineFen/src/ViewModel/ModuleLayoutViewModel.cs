@@ -660,16 +660,15 @@ namespace PrineFen.ViewModel
 
                     foreach (var parameter in parameters)
                     {
-                        var param = parameter;
                         var parameterViewModel =
                             this.ParameterGroupViewModel.GetAllParameterViewModels(false).FirstOrDefault(
-                                x => x.Parameter.TagsPath == param.TagsPath
-                                     && x.Parameter.Name == param.Name);
+                                x => x.Parameter.TagsPath == parameter.TagsPath
+                                     && x.Parameter.Name == parameter.Name);
 
                         if (parameterViewModel != null &&
                             parameter.CurrentValue != null)
                         {
-                            param.CurrentValueString = parameterViewModel.ValueEditor.ReportValue;
+                            parameter.CurrentValueString = parameterViewModel.ValueEditor.ReportValue;
                         }
                     }
                 }

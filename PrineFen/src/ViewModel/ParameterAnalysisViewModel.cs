@@ -262,14 +262,13 @@ namespace PrineFen.ViewModel
         {
             foreach (var param in Parameters)
             {
-                var param1 = param;
-                var lineSeries=PlotModel.Series.FirstOrDefault(x => x.Tag == param1) as LineSeries;
+                var lineSeries=PlotModel.Series.FirstOrDefault(x => x.Tag == param) as LineSeries;
                 if (lineSeries == null) continue;
                 var source = (List<DataPoint>)lineSeries.ItemsSource;
-                if(source.Count >= param1.Samples.Count) continue;
-                for (int i = source.Count; i < param1.Samples.Count; i++)
+                if(source.Count >= param.Samples.Count) continue;
+                for (int i = source.Count; i < param.Samples.Count; i++)
                 {
-                    source.Add(new DataPoint(i + 1, param1.Samples[i].Value));
+                    source.Add(new DataPoint(i + 1, param.Samples[i].Value));
                 }
             }
             PlotModel.InvalidatePlot(true);

@@ -31,7 +31,7 @@ namespace PrineFen.ViewModel
                         this.ProgressVisibility = Visibility.Visible;
                         this.RaisePropertyChanged("ProgressVisibility");
                         this.reportGenerateState = generator.Generate(config, this.GroupItems.FindAll(x => x.IsChecked).Select(x => x.Group));
-                        this.reportGenerateState.StateChanged += new Action<IReportGenerateState>(this.ReportGenerateState_StateChanged);
+                        this.reportGenerateState.StateChanged += this.ReportGenerateState_StateChanged;
                         this.ReportGenerateState_StateChanged(this.reportGenerateState);
                     },
                 () =>

@@ -97,12 +97,12 @@ namespace PrineFen.ViewModel
 
         void UpdateView()
         {
-            Locator.VisualController.Dispatcher.BeginInvoke((Action)(() =>
+            Locator.VisualController.Dispatcher.BeginInvoke(() =>
             {
                 RaisePropertyChanged("AllNotWriteParameters");
                 RaisePropertyChanged("ParametersTableVisibility");
                 RaisePropertyChanged("NoFoundParametersVisibility");
-            }));
+            });
         }
         #endregion Methods - Non-Public
     }
