@@ -118,7 +118,7 @@ namespace PrineFen.ViewModel
                             address,
                             useHex,
                             SelectedDataType.Item2,
-                            SentParameterToAnalysis));
+                            SendParameterToAnalysis));
                     }
                 });
             ClearDataCommand = new RelayCommand(() => Data.Clear());
@@ -414,9 +414,9 @@ namespace PrineFen.ViewModel
             }
         }
 
-        private void SentParameterToAnalysis(int address, bool use_hex, EBaseType baseType)
+        private void SendParameterToAnalysis(int address, bool useHex, EBaseType baseType)
         {
-            ParameterAnalysisViewModel.SetToAnalysis(address, use_hex, baseType);
+            ParameterAnalysisViewModel.SetToAnalysis(address, useHex, baseType);
             IsSelectedParameterAnalysis = true;
         }
 
@@ -623,7 +623,7 @@ namespace PrineFen.ViewModel
                 }
             }
 
-            var columnSeries = new LineSeries
+            var lineSeries = new LineSeries
             {
                 ItemsSource = data,
                 Color = OxyColors.Blue,
@@ -657,7 +657,7 @@ namespace PrineFen.ViewModel
             PlotModel.Axes.Add(xAxis);
             PlotModel.Axes.Add(yAxis);
             PlotModel.Series.Clear();
-            PlotModel.Series.Add(columnSeries);
+            PlotModel.Series.Add(lineSeries);
             PlotModel.InvalidatePlot(true);
         }
 

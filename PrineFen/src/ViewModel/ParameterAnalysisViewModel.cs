@@ -49,7 +49,7 @@ namespace PrineFen.ViewModel
                 foreach (var p in Parameters)
                 {
                     bool useHex;
-                    int pa = XmlConfigurationParser.ParseHexOrDecValue(p.ParameterAddress, out useHex);
+                    int address = XmlConfigurationParser.ParseHexOrDecValue(p.ParameterAddress, out useHex);
                     int? bitOffset = !string.IsNullOrWhiteSpace(p.BitOffset) ? (int?)int.Parse(p.BitOffset) : null;
                     int? bitLength = !string.IsNullOrWhiteSpace(p.BitLength) ? (int?)int.Parse(p.BitLength) : null;
                     if (bitOffset.HasValue && bitLength.HasValue)
@@ -61,7 +61,7 @@ namespace PrineFen.ViewModel
                     {
                         p.DataType = new DataType(p.SelectedParameterDataType.Item2);
                     }
-                    p.Register = new XmlRegister(pa, useHex, p.DataType.GetByteLength(), ERegisterAccessMode.ReadOnly);
+                    p.Register = new XmlRegister(address, useHex, p.DataType.GetByteLength(), ERegisterAccessMode.ReadOnly);
                     p.Samples.Clear();
                 }
 
@@ -129,12 +129,12 @@ namespace PrineFen.ViewModel
 
             AddDataCommand = new RelayCommand(() =>
             {
-                var addr = XmlConfigurationParser.ParseHexOrDecValue(DataAddress, out var hexAdddress) * XmlConstants.AddressMultiplicator;
+                var addr = XmlConfigurationParser.ParseHexOrDecValue(DataAddress, out var hexAddress) * XmlConstants.AddressMultiplicator;
 
                 int offsetToNext = new DataType(SelectedDataType.Item2).GetByteLength();
                 for (int i = 0; i < DataAmount; i++)
                 {
-                    Parameters.Add(new AnalyzeParameterViewModel(this, addr + offsetToNext * i, hexAdddress, SelectedDataType.Item2));
+                    Parameters.Add(new AnalyzeParameterViewModel(this, addr + offsetToNext * i, hexAddress, SelectedDataType.Item2));
                 }
             });
 
@@ -280,14 +280,14 @@ namespace PrineFen.ViewModel
             var bottomAxis = new LinearAxis { Position = AxisPosition.Bottom, Title = Resources.ModuleDebuggerViewModel_Sample };
             var leftAxis = new LinearAxis { Position = AxisPosition.Left, Title = Resources.ModuleDebuggerViewModel_ValueInModules };
             int curColor = 0;
-            foreach (var samples in Parameters)
+            foreach (var parameter in Parameters)
             {
                 var values = new List<DataPoint>();
-                for (int i = 0; i < samples.Samples.Count; i++)
+                for (int i = 0; i < parameter.Samples.Count; i++)
                 {
-                    values.Add(new DataPoint(i+1, samples.Samples[i].Value));
+                    values.Add(new DataPoint(i+1, parameter.Samples[i].Value));
                 }
-                var graph = new LineSeries { ItemsSource = values, Tag = samples, StrokeThickness = 0.7 };
+                var graph = new LineSeries { ItemsSource = values, Tag = parameter, StrokeThickness = 0.7 };
                 if (availableColors.Count - 1 < curColor) curColor = 0;
                 graph.Color = availableColors[curColor];
                 curColor++;
@@ -379,10 +379,10 @@ namespace PrineFen.ViewModel
 
         #endregion
 
-        public void SetToAnalysis(int address, bool use_hex, EBaseType baseType)
+        public void SetToAnalysis(int address, bool useHex, EBaseType baseType)
         {
             Parameters.Clear();
-            Parameters.Add(new AnalyzeParameterViewModel(this, address, use_hex, baseType));
+            Parameters.Add(new AnalyzeParameterViewModel(this, address, useHex, baseType));
         }
 
         private void Communicator_ConnectionChanged(object sender, CommunicatorConnectionChangedEventArgs e)
