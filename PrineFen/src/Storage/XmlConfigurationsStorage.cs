@@ -204,10 +204,10 @@ namespace PrineFen.Storage
       if (savingContainer != null)
       {
         //находим все конфигурации с нужным именем
-        var oldConfgigs = ((XmlModuleConfigurationsProvider.XmlConfigurationsProvider)provider).GetModuleLayoutInfosWithOld().Where(
+        var oldConfigs = ((XmlModuleConfigurationsProvider.XmlConfigurationsProvider)provider).GetModuleLayoutInfosWithOld().Where(
           x => string.Equals(x.Name, deserializedSavingObject.Model, StringComparison.CurrentCultureIgnoreCase) && x.Version == "0.0.0.1").ToList();
 
-        if (!oldConfgigs.Any())
+        if (!oldConfigs.Any())
         {
           Locator.VisualController.ShowMessageBox(Resources.XmlConfigurationsStorage_NotExistOldConfig,
                                   MessageBoxButton.OK, MessageBoxIcon.Error,
@@ -216,7 +216,7 @@ namespace PrineFen.Storage
         }
 
         //а потом грузим первую в списке, так как у них у всех все версии равны 0.0.0.1
-        IModuleLayout foundConfig = provider.CreateModuleLayout(oldConfgigs.First());
+        IModuleLayout foundConfig = provider.CreateModuleLayout(oldConfigs.First());
 
         var allConfigParameters = foundConfig.ParametersGroup.GetAllParametersFromParameterGroup();
 
@@ -260,8 +260,8 @@ namespace PrineFen.Storage
         return;
       }
 
-      var savingContainer1 = deserializedSavingObject as SavingContainerForAddress;
-      if (savingContainer1 != null)
+      var savingContainerForAddress = deserializedSavingObject as SavingContainerForAddress;
+      if (savingContainerForAddress != null)
       {
         //находим все конфигурации с нужным именем
         var configs = provider.GetModuleLayoutInfos().Where(
@@ -294,7 +294,7 @@ namespace PrineFen.Storage
           foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
           {
             //ищем нашел нашу группу, получаем список параметров
-            var loadedParameters = savingContainer1.SavingGroups.Find(x => x.GroupName == selectedGroup.Name);
+            var loadedParameters = savingContainerForAddress.SavingGroups.Find(x => x.GroupName == selectedGroup.Name);
             if (loadedParameters == null) continue;
             //в каждой группе есть параметры
             foreach (SavingContainerForAddress.TagValuePairForAddress loadedparam in loadedParameters.Parameters)
@@ -493,8 +493,8 @@ namespace PrineFen.Storage
         return;
       }
 
-      var savingContainer1 = deserializedSavingObject as SavingContainerForAddress;
-      if (savingContainer1 != null)
+      var savingContainerForAddress = deserializedSavingObject as SavingContainerForAddress;
+      if (savingContainerForAddress != null)
       {
         var parameters = configuration.ParametersGroup.GetAllParametersFromParameterGroup();
 
@@ -507,7 +507,7 @@ namespace PrineFen.Storage
           foreach (var selectedGroup in samplingSavingGroupsViewModel.SelectedGroupInfos)
           {
             //ищем нашу группу
-            var loadedParameters = savingContainer1.SavingGroups.Find(x => x.GroupName == selectedGroup.Name);
+            var loadedParameters = savingContainerForAddress.SavingGroups.Find(x => x.GroupName == selectedGroup.Name);
             if (loadedParameters == null) continue;
             //в одной выбранной группе все параметры, они могут иметь следующие отличия (быть новее, быть старее, иметь другой тип, иметь больший или меньший размер)
             foreach (SavingContainerForAddress.TagValuePairForAddress loadedparam in loadedParameters.Parameters)

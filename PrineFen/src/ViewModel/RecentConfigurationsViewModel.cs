@@ -47,13 +47,13 @@ namespace PrineFen.ViewModel
             CloseCommand = new RelayCommand(close);
         }
 
-        public void AddItemLogFileInHistory(RecentConfigurationInfo configurationDirectory)
+        public void AddItemLogFileInHistory(RecentConfigurationInfo configurationInfo)
         {
             try
             {
-                if (configurationDirectory != null && !string.IsNullOrWhiteSpace(configurationDirectory.FileName))
+                if (configurationInfo != null && !string.IsNullOrWhiteSpace(configurationInfo.FileName))
                 {
-                    var stringItem = ConcatString(configurationDirectory);
+                    var stringItem = ConcatString(configurationInfo);
                     var history = RecentConfigHistory;
                     // If the newest stored entry is for the same file, it is replaced, so
                     // reopening a file moves its date forward instead of adding a duplicate. An
@@ -64,7 +64,7 @@ namespace PrineFen.ViewModel
                         var first = ParseItem(history[0]);
                         if (first == null)
                             history = new List<string> { stringItem };
-                        else if (first.FileName == configurationDirectory.FileName)
+                        else if (first.FileName == configurationInfo.FileName)
                         {
                             history.RemoveAt(0);
                             history.Insert(0, stringItem);
@@ -134,13 +134,13 @@ namespace PrineFen.ViewModel
             foreach (var group in listInfos.GroupBy(x => x.FileName))
             {
                 var maxdate = group.Max(x => x.DateTime);
-                foreach (var configurationDirectory in group)
-                    if (maxdate != configurationDirectory.DateTime)
+                foreach (var configurationInfo in group)
+                    if (maxdate != configurationInfo.DateTime)
                     {
                         var history = RecentConfigHistory;
-                        history.Remove(ConcatString(configurationDirectory));
+                        history.Remove(ConcatString(configurationInfo));
                         RecentConfigHistory = history;
-                        listInfos.Remove(configurationDirectory);
+                        listInfos.Remove(configurationInfo);
                     }
             }
             // Reverses DateTime.CompareTo, which gives -1, 0 or 1, so the newest entry comes
@@ -177,8 +177,8 @@ namespace PrineFen.ViewModel
 
         private void ClearNotExistsLogFileInHistory()
         {
-            var notExistsItems = RecentConfigHistory;
-            if (notExistsItems == null || notExistsItems.Count <= 0) return;
+            var history = RecentConfigHistory;
+            if (history == null || history.Count <= 0) return;
             var i = 0;
             do
             {
@@ -189,19 +189,19 @@ namespace PrineFen.ViewModel
                     // most four readable entries. Example: five valid entries lose the fifth, and
                     // an unreadable second entry is removed without counting.
                     if (i > 3)
-                        notExistsItems.RemoveAt(i);
-                    else if (ParseItem(notExistsItems[i]) != null)
+                        history.RemoveAt(i);
+                    else if (ParseItem(history[i]) != null)
                         i++;
                     else
-                        notExistsItems.RemoveAt(i);
+                        history.RemoveAt(i);
                 }
                 catch
                 {
                     i++;
                 }
-            } while (notExistsItems.Count > i);
+            } while (history.Count > i);
 
-            RecentConfigHistory = notExistsItems;
+            RecentConfigHistory = history;
             try
             {
                 Settings.Default.Save();
