@@ -342,16 +342,16 @@ namespace PrineFen.DefaultPlugins
         public List<DefaultNodeEditorViewModel> GetAllGroupViewModels()
         {
             var groupList = new List<DefaultNodeEditorViewModel>();
-            FillParametersListFromParametersGroup(this, groupList);
+            FillGroupListFromParametersGroup(this, groupList);
             return groupList;
         }
 
-        private static void FillParametersListFromParametersGroup(DefaultNodeEditorViewModel group, List<DefaultNodeEditorViewModel> groupList)
+        private static void FillGroupListFromParametersGroup(DefaultNodeEditorViewModel group, List<DefaultNodeEditorViewModel> groupList)
         {
             groupList.AddRange(group.ParameterGroupViewModels);
             foreach (var parameterGroupViewModel in group.ParameterGroupViewModels)
             {
-                FillParametersListFromParametersGroup(parameterGroupViewModel, groupList);
+                FillGroupListFromParametersGroup(parameterGroupViewModel, groupList);
             }
         }
     }

@@ -7,9 +7,9 @@ namespace PrineFen.View
 {
     public partial class ModuleScannersView : UserControl
     {
-        public ModuleScannersView(MainViewModel mainViewModel, Action close, IModuleLayoutsProvider configurations_provider, Action<IModuleLayoutInfo, ICommunicationInfo> open_config)
+        public ModuleScannersView(MainViewModel mainViewModel, Action close, IModuleLayoutsProvider configurationsProvider, Action<IModuleLayoutInfo, ICommunicationInfo> openConfig)
         {
-            ViewModel = new ModuleScannersViewModel(mainViewModel, close, configurations_provider, open_config);
+            ViewModel = new ModuleScannersViewModel(mainViewModel, close, configurationsProvider, openConfig);
             InitializeComponent();
         }
 

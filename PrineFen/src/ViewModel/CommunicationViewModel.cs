@@ -161,10 +161,10 @@ namespace PrineFen.ViewModel
             // stays null.
             if (!string.IsNullOrEmpty(Settings.Default.LastCommunicatorName))
             {
-                var findComminicator = Communicators.Find(x => x.Title == Settings.Default.LastCommunicatorName);
-                if (findComminicator != null)
+                var foundCommunicator = Communicators.Find(x => x.Title == Settings.Default.LastCommunicatorName);
+                if (foundCommunicator != null)
                 {
-                    SelectedCommunicator = findComminicator;
+                    SelectedCommunicator = foundCommunicator;
                     RaisePropertyChanged("SelectedCommunicator");
                 }
             }
@@ -530,10 +530,10 @@ namespace PrineFen.ViewModel
             {
                 if (command.IsVisible)
                 {
-                    var m = new ModuleCommandViewModel(command, c => ExecuteCommand(c));
-                    ModuleCommands.Add(m);
+                    var commandViewModel = new ModuleCommandViewModel(command, c => ExecuteCommand(c));
+                    ModuleCommands.Add(commandViewModel);
                     if (!string.IsNullOrEmpty(command.ButtonText) || !string.IsNullOrEmpty(command.Symbol))
-                        ModuleButtons.Add(m);
+                        ModuleButtons.Add(commandViewModel);
                 }
             }
 

@@ -38,7 +38,7 @@ namespace PrineFen.ViewModel
         // Editors are set one after another, so a quick reselection cannot mix two groups
         private Task setEditorTask = Task.CompletedTask;
 
-        private readonly object ob = new object();
+        private readonly object refreshLock = new object();
 
         private readonly Stack<ISimpleCommand> redoCommandsStack = new Stack<ISimpleCommand>();
 
@@ -947,7 +947,7 @@ namespace PrineFen.ViewModel
 
         private void RefreshParametersTimerTick(Object o)
         {
-            lock (this.ob)
+            lock (this.refreshLock)
             {
                 if (this.SelectedGroup != null)
                 {

@@ -61,13 +61,13 @@ namespace PrineFen.View.Tabs
             }
         }
 
-        private bool isАccented;
+        private bool isAccented;
         public bool IsАccented
         {
-            get => isАccented;
+            get => isAccented;
             set
             {
-                isАccented = value;
+                isAccented = value;
                 RaisePropertyChanged();
             }
         }

@@ -54,13 +54,13 @@ namespace PrineFen.View.Tabs
             }
         }
 
-        private bool _isАccented;
+        private bool _isAccented;
         public bool IsАccented
         {
-            get => _isАccented;
+            get => _isAccented;
             set
             {
-                _isАccented = value;
+                _isAccented = value;
                 RaisePropertyChanged();
             }
         }
