@@ -43,8 +43,8 @@ namespace PrineFen.Plugins.Common.CellEnum
             EnumItemsSource.Clear();
             if (enumDataType != null && enumDataType.Items.Count > 0)
             {
-                foreach (var x in enumDataType.Items.Select(x => x.StringValue))
-                    EnumItemsSource.Add(x);
+                foreach (var itemString in enumDataType.Items.Select(x => x.StringValue))
+                    EnumItemsSource.Add(itemString);
             }
             else
             {
