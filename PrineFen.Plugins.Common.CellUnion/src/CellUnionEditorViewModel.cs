@@ -29,9 +29,9 @@ namespace PrineFen.Plugins.Common.CellUnion
 			unionDataType = Parameter.DataType as UnionDataType;
 			if (Fields.Count == 0 && unionDataType != null)
 			{
-				foreach (var unionKay in unionDataType.Keys)
+				foreach (var unionKey in unionDataType.Keys)
 				{
-					Fields.Add(new Field(unionKay, unionDataType[unionKay], OnValueChanged));
+					Fields.Add(new Field(unionKey, unionDataType[unionKey], OnValueChanged));
 				}
 			}
 
