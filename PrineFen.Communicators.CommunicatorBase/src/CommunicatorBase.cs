@@ -105,15 +105,15 @@ namespace PrineFen.Communicators.CommunicatorBase
             switch (requestType)
             {
                 case ECommunicatorRequestType.OnRead:
-                    suitableRegisters = allRegisters.ToList().FindAll(x => x.AccessMode == ERegisterAccessMode.ReadOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
+                    suitableRegisters = allRegisters.FindAll(x => x.AccessMode == ERegisterAccessMode.ReadOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
 
                 case ECommunicatorRequestType.OnWriteCommand:
-                    suitableRegisters = allRegisters.ToList().FindAll(x => x.AccessMode == ERegisterAccessMode.WriteOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
+                    suitableRegisters = allRegisters.FindAll(x => x.AccessMode == ERegisterAccessMode.WriteOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
 
                 case ECommunicatorRequestType.OnWrite:
-                    suitableRegisters = allRegisters.ToList().FindAll(x => x.AccessMode == ERegisterAccessMode.WriteOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
+                    suitableRegisters = allRegisters.FindAll(x => x.AccessMode == ERegisterAccessMode.WriteOnly || x.AccessMode == ERegisterAccessMode.ReadWrite);
                     break;
 
                 default:
