@@ -71,14 +71,14 @@ namespace PrineFen.Communicators.CommunicatorBase
                     catch (Exception ex)
                     {
                         TimerIsEnable = false;
-                        testConnectionTimer?.Change(-1, -1);
+                        testConnectionTimer?.Change(Timeout.Infinite, Timeout.Infinite);
 
                         logger.Error(ex);
 
                         Disconnect();
                     }
                 }
-            }, null, -1, -1);
+            }, null, Timeout.Infinite, Timeout.Infinite);
 
             new Thread(HandleQueue) { IsBackground = true }.Start();
         }
@@ -523,13 +523,13 @@ namespace PrineFen.Communicators.CommunicatorBase
                     else
                     {
                         TimerIsEnable = false;
-                        testConnectionTimer.Change(-1, -1);
+                        testConnectionTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     }
                 }
                 else
                 {
                     TimerIsEnable = false;
-                    testConnectionTimer.Change(-1, -1);
+                    testConnectionTimer.Change(Timeout.Infinite, Timeout.Infinite);
                 }
 
                 OnConnectionChanged(isConnected);
