@@ -40,7 +40,7 @@ namespace PrineFen.Communicators.CommunicatorBase
         private bool isConnected;
         private volatile bool isHandleQueue = true;
 
-        private string stateInfo;
+        private string stateMessage;
         
         #endregion
 
@@ -484,12 +484,12 @@ namespace PrineFen.Communicators.CommunicatorBase
         /// </summary>
         public string StateMessage
         {
-            get => stateInfo;
+            get => stateMessage;
             protected set
             {
-                stateInfo = value;
+                stateMessage = value;
 
-                OnStateMessageChanged(stateInfo);
+                OnStateMessageChanged(stateMessage);
             }
         }
 
@@ -712,9 +712,9 @@ namespace PrineFen.Communicators.CommunicatorBase
             {
                 var operationCompleted = false;
 
-                BeginRead(registers, ECommunicatorRequestPriority.High, f =>
+                BeginRead(registers, ECommunicatorRequestPriority.High, requestCallback =>
                 {
-                    if (f.State != ECommunicatorRequestState.CompletedWithSuccess && f.State != ECommunicatorRequestState.CompleteWithError)
+                    if (requestCallback.State != ECommunicatorRequestState.CompletedWithSuccess && requestCallback.State != ECommunicatorRequestState.CompleteWithError)
                     {
                         return;
                     }
@@ -743,9 +743,9 @@ namespace PrineFen.Communicators.CommunicatorBase
         {
             var operationCompleted = false;
 
-            BeginWrite(registers, ECommunicatorRequestPriority.Low, isCommand, f =>
+            BeginWrite(registers, ECommunicatorRequestPriority.Low, isCommand, requestCallback =>
             {
-                if (f.State != ECommunicatorRequestState.CompletedWithSuccess && f.State != ECommunicatorRequestState.CompleteWithError)
+                if (requestCallback.State != ECommunicatorRequestState.CompletedWithSuccess && requestCallback.State != ECommunicatorRequestState.CompleteWithError)
                 {
                     return;
                 }
