@@ -54,11 +54,11 @@ namespace PrineFen.ConfigurationFirmwareVersionsComparer
                     ret.OldCommands.Add(oldVersionCommand);
             }
 
-            foreach (var newVersionGroup in newVersionCommands)
+            foreach (var newVersionCommand in newVersionCommands)
             {
-                var currentCommand = oldVersionCommands.Find(x => x.Equals(newVersionGroup));
-                if (currentCommand == null)
-                    ret.NewCommands.Add(newVersionGroup);
+                var oldVersionCommand = oldVersionCommands.Find(x => x.Equals(newVersionCommand));
+                if (oldVersionCommand == null)
+                    ret.NewCommands.Add(newVersionCommand);
             }
         }
 
