@@ -63,12 +63,12 @@ namespace PrineFen.Interfaces.Plugins
                     return;
                 }
 
-                if (alarmLogicParameter != Host.ModuleConfiguration.IsLockedAlarmLogic)
+                if (previousIsLockedAlarmLogic != Host.ModuleConfiguration.IsLockedAlarmLogic)
                 {
                     AlarmLogicChanged(host.ModuleConfiguration.IsLockedAlarmLogic);
                 }
 
-                alarmLogicParameter = Host.ModuleConfiguration.IsLockedAlarmLogic;
+                previousIsLockedAlarmLogic = Host.ModuleConfiguration.IsLockedAlarmLogic;
             };
         }
 
@@ -131,6 +131,6 @@ namespace PrineFen.Interfaces.Plugins
         /// <summary>
         /// Значение логики оповещений на предыдущем шаге
         /// </summary>
-        private bool? alarmLogicParameter;
+        private bool? previousIsLockedAlarmLogic;
     }
 }
