@@ -59,8 +59,7 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
         /// <summary>Делает отключение по TCP.</summary>
         protected override void DoDisconnection()
         {
-            bool isOpen = PortController.IsConnected;
-            if (isOpen)
+            if (PortController.IsConnected)
                 PortController.Close();
         }
 
@@ -120,7 +119,7 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
             {
                 try
                 {
-                    if (response[7] == 0x03)
+                    if (response[7] == (byte) EModbusFunctionCode.ReadHoldingRegisters)
                     {
                         var dataCount = response[8];
                         requestResult.ReadData = new byte[dataCount];
@@ -148,8 +147,8 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
         /// <summary>Отправляет запрос через TCP-порт.</summary>
         protected override byte[] ExecuteSimpleRequest(ICommunicatorRequest request)
         {
-            var rq = request as ModbusRtuRequest;
-            return rq == null ? null : PortController.ExecuteCommand(rq);
+            var modbusRequest = request as ModbusRtuRequest;
+            return modbusRequest == null ? null : PortController.ExecuteCommand(modbusRequest);
         }
 
         protected override ICommunicatorRequest GetReadRequest(int address, int size)
@@ -178,10 +177,10 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
             if (
                 !(parseResult.IsSuccess && parseResult.ReadData != null &&
                   parseResult.ReadData.Length > 1)) return sourceWriteData;
-            var tmpData = new byte[sourceWriteData.Length + 1];
-            Array.Copy(sourceWriteData, tmpData, sourceWriteData.Length);
-            tmpData[tmpData.Length - 1] = parseResult.ReadData[1];
-            return tmpData;
+            var newWriteData = new byte[sourceWriteData.Length + 1];
+            Array.Copy(sourceWriteData, newWriteData, sourceWriteData.Length);
+            newWriteData[newWriteData.Length - 1] = parseResult.ReadData[1];
+            return newWriteData;
         }
 
         [Localizable(true)]
@@ -195,16 +194,16 @@ namespace PrineFen.Communicators.ModbusTcpCommunicator
 
             switch (command)
             {
-                case 0x03:
+                case (byte)EModbusFunctionCode.ReadHoldingRegisters:
                     stringBuilder.Append(Properties.Resources.ErrorMessageReading);
                     break;
-                case 0x06:
+                case (byte)EModbusFunctionCode.WriteSingleRegisters:
                     stringBuilder.Append(Properties.Resources.ErrorMessageCommand);
                     break;
-                case 0x08:
+                case (byte)EModbusFunctionCode.TestConnection:
                     stringBuilder.Append(Properties.Resources.ErrorMessageConnectionTest);
                     break;
-                case 0x10:
+                case (byte)EModbusFunctionCode.WriteMultipleRegisters:
                     stringBuilder.Append(Properties.Resources.ErrorMessageWriting);
                     break;
                 default:
