@@ -1,4 +1,5 @@
 using PrineFen.Common.MVVM;
+using PrineFen.Communicators.ModbusCommon;
 using PrineFen.Interfaces.Configurations;
 using PrineFen.Interfaces.ModuleScanner;
 using System;
@@ -198,7 +199,7 @@ namespace PrineFen.ModuleScanners
                         return;
                     }
 
-                    if ((response != null) && (response.Length == 8) && (response[0] == testAddress) && (response[1] == 8))
+                    if ((response != null) && (response.Length == 8) && (response[0] == testAddress) && (response[1] == (byte)EModbusFunctionCode.TestConnection))
                     {
                         var commInfo = new CommunicationInfo()
                             {
