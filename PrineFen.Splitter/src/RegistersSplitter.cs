@@ -95,11 +95,11 @@ namespace PrineFen.Splitter
                 }
                 else
                 {
-                    RegisterInfo previusIfo = groupsToCompact[0];
+                    RegisterInfo previousInfo = groupsToCompact[0];
                     foreach (var info in groupsToCompact)
                     {
                         if (info.Address + info.Size <= destGroup.Address + splitNumber
-                            && previusIfo.Address + previusIfo.Size >= info.Address)
+                            && previousInfo.Address + previousInfo.Size >= info.Address)
                         {
                             // Add registerInfo to destGroup
                             destGroup.RegisterInfos.Add(info);
@@ -115,7 +115,7 @@ namespace PrineFen.Splitter
                             destGroup = tempGr;
                         }
 
-                        previusIfo = info;
+                        previousInfo = info;
                     }
                 }
             }
