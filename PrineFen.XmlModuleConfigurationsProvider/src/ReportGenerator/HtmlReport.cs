@@ -15,7 +15,7 @@ using System.Text;
 namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
 {
    /// <summary>
-   /// Predstavljaet soboj realizaciju formirovanija otcheta vida "Parametry nastrojki modulja" v formate HTML.
+   /// Представляет собой реализацию формирования отчета вида "Параметры настройки модуля" в формате HTML.
    /// </summary>
    /// <seealso cref="T:PrineFen.XmlModuleConfigurationsProvider.ReportGenerator.IReport" />
    public class HtmlReport : IReport

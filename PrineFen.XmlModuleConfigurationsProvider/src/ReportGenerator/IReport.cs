@@ -14,7 +14,7 @@ using System.IO;
 namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
 {
    /// <summary>
-   /// Predstavljaet soboj interfejs otcheta.
+   /// Представляет собой интерфейс отчета.
    /// </summary>
    public abstract class IReport
    {
@@ -41,7 +41,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
       #region Properties
 
       /// <summary>
-      /// Est flag otmeny.
+      /// Есть флаг отмены.
       /// </summary>
       public bool IsCanceled
       {
@@ -58,15 +58,15 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
       }
 
       /// <summary>
-      /// Imja tekushhego modulja.
+      /// Имя текущего модуля.
       /// </summary>
       protected string ModuleName { get; private set; }
       /// <summary>
-      /// Seriyniy nomer togo modulya dlya kotorogo formiryetsya otchet.
+      /// Серийный номер того модуля, для которого формируется отчет.
       /// </summary>
       protected string ModuleNumber { get; private set; }
       /// <summary>
-      /// Vklutchajet ssilki na internal Parameters Group (содержит все параметры + групы) dlja otcheta.
+      /// Включает ссылки на internal Parameters Group (содержит все параметры + групы) для отчета.
       /// </summary>
       protected List<XmlParameterGroup> ReportParameterGroups { get; private set; }
 

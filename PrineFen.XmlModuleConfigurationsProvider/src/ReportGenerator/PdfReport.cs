@@ -428,7 +428,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
       #region Private Methods
 
       /// <summary>
-      /// Definiruet stile dlja dokumenta.
+      /// Определяет стили для документа.
       /// </summary>
       private void DefineStyles()
       {
