@@ -433,45 +433,45 @@ namespace PrineFen.XmlModuleConfigurationsProvider.ReportGenerator
       private void DefineStyles()
       {
          // Normal is the base that the TOC and Subscription styles below inherit from.
-         Style style = _document.Styles["Normal"];
-         style.Font.Name = "Arial";
-         style.Font.Size = 9;
+         Style normalStyle = _document.Styles["Normal"];
+         normalStyle.Font.Name = "Arial";
+         normalStyle.Font.Size = 9;
 
-         Style style2 = _document.Styles["Heading1"];
-         style2.Font.Name = "Arial";
-         style2.Font.Size = 14;
-         style2.Font.Bold = true;
-         style2.ParagraphFormat.PageBreakBefore = false;
-         style2.ParagraphFormat.SpaceBefore = 6;
-         style2.ParagraphFormat.SpaceAfter = 6;
-         style2.ParagraphFormat.OutlineLevel = OutlineLevel.Level1;
+         Style heading1Style = _document.Styles["Heading1"];
+         heading1Style.Font.Name = "Arial";
+         heading1Style.Font.Size = 14;
+         heading1Style.Font.Bold = true;
+         heading1Style.ParagraphFormat.PageBreakBefore = false;
+         heading1Style.ParagraphFormat.SpaceBefore = 6;
+         heading1Style.ParagraphFormat.SpaceAfter = 6;
+         heading1Style.ParagraphFormat.OutlineLevel = OutlineLevel.Level1;
          // KeepWithNext keeps a heading on the same page as the content that follows it.
-         style2.ParagraphFormat.KeepWithNext = true;
+         heading1Style.ParagraphFormat.KeepWithNext = true;
 
-         Style style2_1 = _document.Styles["Heading2"];
-         style2_1.Font.Size = 12;
-         style2_1.Font.Bold = true;
-         style2_1.ParagraphFormat.PageBreakBefore = false;
-         style2_1.ParagraphFormat.SpaceBefore = 12;
-         style2_1.ParagraphFormat.SpaceAfter = 6;
-         style2_1.ParagraphFormat.OutlineLevel = OutlineLevel.Level1;
-         style2_1.ParagraphFormat.KeepWithNext = true;
+         Style heading2Style = _document.Styles["Heading2"];
+         heading2Style.Font.Size = 12;
+         heading2Style.Font.Bold = true;
+         heading2Style.ParagraphFormat.PageBreakBefore = false;
+         heading2Style.ParagraphFormat.SpaceBefore = 12;
+         heading2Style.ParagraphFormat.SpaceAfter = 6;
+         heading2Style.ParagraphFormat.OutlineLevel = OutlineLevel.Level1;
+         heading2Style.ParagraphFormat.KeepWithNext = true;
 
-         Style style2_2 = _document.Styles["Heading3"];
-         style2_2.Font.Size = 10;
-         style2_2.Font.Bold = true;
-         style2_2.ParagraphFormat.SpaceBefore = 4;
-         style2_2.ParagraphFormat.SpaceAfter = 3;
-         style2_2.ParagraphFormat.OutlineLevel = OutlineLevel.Level1;
-         style2_2.ParagraphFormat.KeepWithNext = true;
+         Style heading3Style = _document.Styles["Heading3"];
+         heading3Style.Font.Size = 10;
+         heading3Style.Font.Bold = true;
+         heading3Style.ParagraphFormat.SpaceBefore = 4;
+         heading3Style.ParagraphFormat.SpaceAfter = 3;
+         heading3Style.ParagraphFormat.OutlineLevel = OutlineLevel.Level1;
+         heading3Style.ParagraphFormat.KeepWithNext = true;
 
          _document.Styles["Header"].ParagraphFormat.AddTabStop("16cm", TabAlignment.Right);
 
-         Style style4 = _document.Styles["Footer"];
-         style4.ParagraphFormat.AddTabStop("8cm", TabAlignment.Center);
-         style4.ParagraphFormat.Font.Size = 7;
-         style4.ParagraphFormat.AddTabStop("16cm", TabAlignment.Center);
-         style4.ParagraphFormat.Alignment = ParagraphAlignment.Justify;
+         Style footerStyle = _document.Styles["Footer"];
+         footerStyle.ParagraphFormat.AddTabStop("8cm", TabAlignment.Center);
+         footerStyle.ParagraphFormat.Font.Size = 7;
+         footerStyle.ParagraphFormat.AddTabStop("16cm", TabAlignment.Center);
+         footerStyle.ParagraphFormat.Alignment = ParagraphAlignment.Justify;
 
          // AddStyle creates new named styles; Init builds a fresh Document for every report, so
          // these are added once per document.
