@@ -30,21 +30,21 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                     string sName = reader.GetAttribute("Name");
                     if (!String.IsNullOrEmpty(sName))
                     {
-                        EBaseType value = (EBaseType)Enum.Parse(typeof(EBaseType), reader.GetAttribute("BaseType")
+                        EBaseType baseType = (EBaseType)Enum.Parse(typeof(EBaseType), reader.GetAttribute("BaseType")
                                                                     ?? throw new InvalidOperationException("BaseType of [" + sName + "] is null."));
 
-                        string sAttr = reader.GetAttribute("GuiCell");
+                        string sGuiCell = reader.GetAttribute("GuiCell");
 
                         switch (reader.Name)
                         {
                             case "DataType":
 
-                                configuration.InternalDataTypesDict.Add(sName, new DataType(value, sAttr));
+                                configuration.InternalDataTypesDict.Add(sName, new DataType(baseType, sGuiCell));
                                 break;
 
                             case "EnumDataType":
 
-                                var type = String.IsNullOrEmpty(sAttr) ? new EnumDataType(value) : new EnumDataType(value, sAttr);
+                                var type = String.IsNullOrEmpty(sGuiCell) ? new EnumDataType(baseType) : new EnumDataType(baseType, sGuiCell);
 
                                 string sBitOffset = reader.GetAttribute("BitOffset");
                                 string sBitLength = reader.GetAttribute("BitLength");
@@ -63,13 +63,13 @@ namespace PrineFen.XmlModuleConfigurationsProvider
 
                             case "UnionDataType":
 
-                                var ndt = String.IsNullOrEmpty(sAttr) ? new UnionDataType(value) : new UnionDataType(value, sAttr);
-                                ParseFields(reader, ndt);
-                                configuration.InternalDataTypesDict.Add(sName, ndt);
+                                var unionType = String.IsNullOrEmpty(sGuiCell) ? new UnionDataType(baseType) : new UnionDataType(baseType, sGuiCell);
+                                ParseFields(reader, unionType);
+                                configuration.InternalDataTypesDict.Add(sName, unionType);
                                 break;
 
                             case "ArrayDataType":
-                                configuration.InternalDataTypesDict.Add(sName, new ArrayDataType(value, (ushort)ParseHexOrDecValue(reader.GetAttribute("Length")), sAttr));
+                                configuration.InternalDataTypesDict.Add(sName, new ArrayDataType(baseType, (ushort)ParseHexOrDecValue(reader.GetAttribute("Length")), sGuiCell));
                                 break;
 
                             default:
@@ -464,10 +464,10 @@ namespace PrineFen.XmlModuleConfigurationsProvider
 
                 if (reader.MoveToAttribute("Format"))
                 {
-                    var temp = reader.Value;
-                    if (!configuration.InternalFormatMeasuresDict.ContainsKey(temp))
-                        throw new InvalidOperationException("Формат '" + temp + "' не объявлен");
-                    formatValue = configuration.InternalFormatMeasuresDict[temp];
+                    var formatName = reader.Value;
+                    if (!configuration.InternalFormatMeasuresDict.ContainsKey(formatName))
+                        throw new InvalidOperationException("Формат '" + formatName + "' не объявлен");
+                    formatValue = configuration.InternalFormatMeasuresDict[formatName];
                 }
 
                 // Имя параметра
@@ -1034,10 +1034,10 @@ namespace PrineFen.XmlModuleConfigurationsProvider
 
                 var btnText = reader.IsStartElement("ButtonText") ? reader.ReadElementString("ButtonText") : null;
 
-                var address1 = reader.GetAttribute(XmlConstants.Address);
+                var addressStr = reader.GetAttribute(XmlConstants.Address);
 
                 bool use_Hex;
-                var registerAddress = ParseHexOrDecValue(address1, out use_Hex);
+                var registerAddress = ParseHexOrDecValue(addressStr, out use_Hex);
                 registerAddress = registerAddress*XmlConstants.AddressMultiplicator;
 
                 IDataType type = configuration.InternalDataTypesDict[reader.GetAttribute("Type")];
