@@ -97,7 +97,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
 
                     reader.ReadToDescendant("BitsInterp");
 
-                    var dataType = new EnumDataType(((DataType)type).BaseType, attrGuiType);
+                    var dataType = new EnumDataType(type.BaseType, attrGuiType);
 
                     string bitOffset = reader.GetAttribute("BitOffset");
                     string bitLength = reader.GetAttribute("BitLength");
@@ -566,11 +566,9 @@ namespace PrineFen.XmlModuleConfigurationsProvider
         /// <returns></returns>
         public static XmlParameterGroup CloneStruct(ModuleConfiguration configuration, XmlParameterGroup groupTemplate, ushort uOffset)
         {
-            var groupName = groupTemplate.Name;
-
             var group = new XmlParameterGroup
             {
-                Name = groupName,
+                Name = groupTemplate.Name,
                 Tag = groupTemplate.Tag,
                 SkipGlobalCommands = groupTemplate.SkipGlobalCommands,
                 FirmWareAvailabilityChecker = groupTemplate.FirmWareAvailabilityChecker
