@@ -67,7 +67,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
         public IModuleLayout GetModuleLayout(string path)
         {
             var xmlSchemaSet = new XmlSchemaSet();
-            xmlSchemaSet.Add("http://tempuri.org/PrineFen.xsd", XsdSchemaPath);
+            xmlSchemaSet.Add(XmlConstants.XsdSchemaUrl, XsdSchemaPath);
             var xmlReaderSettings = new XmlReaderSettings
                                         {
                                             ConformanceLevel = ConformanceLevel.Document,
