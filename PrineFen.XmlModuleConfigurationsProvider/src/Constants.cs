@@ -383,13 +383,13 @@ namespace PrineFen.XmlModuleConfigurationsProvider
             else
             {
                 GetModuleLayoutInfos();
-                var name = xmlModuleConfigurationInfos.Find(
+                var configurationInfo = xmlModuleConfigurationInfos.Find(
                     x =>
                     x.Name == moduleConfigurationInfo.Name &&
                     x.Description == moduleConfigurationInfo.Description &&
                     x.Version == moduleConfigurationInfo.Version);
-                if (name != null)
-                    fileName = name.FileName;
+                if (configurationInfo != null)
+                    fileName = configurationInfo.FileName;
             }
             return fileName;
         }
@@ -526,8 +526,8 @@ namespace PrineFen.XmlModuleConfigurationsProvider
             foreach (Match match in matches)
             {
                 var beginIncludeTagPos = match.Value.IndexOf(">", StringComparison.Ordinal) + 1;
-                var endIncludeTagPos = match.Value.IndexOf("<", beginIncludeTagPos, StringComparison.Ordinal) - beginIncludeTagPos;
-                var subpath = match.Value.Substring(beginIncludeTagPos, endIncludeTagPos).Trim();
+                var includePathLength = match.Value.IndexOf("<", beginIncludeTagPos, StringComparison.Ordinal) - beginIncludeTagPos;
+                var subpath = match.Value.Substring(beginIncludeTagPos, includePathLength).Trim();
                 var path = Path.GetFullPath(Path.Combine(fileInfo.DirectoryName ?? throw new InvalidOperationException(), subpath));
                 if (!File.Exists(path))
                     throw new InvalidOperationException("Ошибка в конструкции <Include>. Не найден файл '" + path + @"'");

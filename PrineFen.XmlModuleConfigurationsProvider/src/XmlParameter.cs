@@ -121,7 +121,7 @@ namespace PrineFen.XmlModuleConfigurationsProvider
             ModuleValueOrCurrentValueChanged += ((XmlParameter) sender).DependencyModuleValueOrCurrentValueChanged;
         }
 
-        private void RegisterContentChanged(IRegister obj)
+        private void RegisterContentChanged(IRegister changedRegister)
         {
             ModuleValue = DataType.FetchValue(register.Content, 0);
         }
