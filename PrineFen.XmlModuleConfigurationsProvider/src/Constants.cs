@@ -402,66 +402,66 @@ namespace PrineFen.XmlModuleConfigurationsProvider
                 parameterGroup.ChildGroups.Count() > BuildTableAsNodesMaxGroupsLength;
         }
 
-        private static void SplitColumnTableGuiNodeIfRequired(XmlParameterGroup parameterGroups)
+        private static void SplitColumnTableGuiNodeIfRequired(XmlParameterGroup parameterGroup)
         {
-            if (!string.IsNullOrWhiteSpace(parameterGroups.GuiPluginName) &&
-                parameterGroups.GuiPluginName.ToLower() == "table" &&
-                parameterGroups.SplitColumnsNumber.HasValue &&
-                parameterGroups.IsEnableTable())
+            if (!string.IsNullOrWhiteSpace(parameterGroup.GuiPluginName) &&
+                parameterGroup.GuiPluginName.ToLower() == "table" &&
+                parameterGroup.SplitColumnsNumber.HasValue &&
+                parameterGroup.IsEnableTable())
             {
-                if (parameterGroups.TableView != ETableView.NodesAsColumns || EnableTableAsCombobox(parameterGroups))
+                if (parameterGroup.TableView != ETableView.NodesAsColumns || EnableTableAsCombobox(parameterGroup))
                     return;
 
-                var count = parameterGroups.InternalChildGroups.Count;
-                if (count < parameterGroups.SplitColumnsNumber.Value)
+                var count = parameterGroup.InternalChildGroups.Count;
+                if (count < parameterGroup.SplitColumnsNumber.Value)
                     throw new InvalidOperationException("Ошибка разбиения столбцов таблицы на группы. " +
                                                         "Количество столбцов меньше числа разбиения (атрибут SplitColumnsNumber)");
-                int splitPosition = parameterGroups.InternalParentGroup.InternalChildGroups.IndexOf(parameterGroups);
-                for (var i = 0; i < count; i += (parameterGroups.SplitColumnsNumber.Value))
+                int splitPosition = parameterGroup.InternalParentGroup.InternalChildGroups.IndexOf(parameterGroup);
+                for (var i = 0; i < count; i += (parameterGroup.SplitColumnsNumber.Value))
                 {
                     var beginIndex = i + 1;
-                    var toIndex = i + parameterGroups.SplitColumnsNumber.Value;
-                    if (parameterGroups.InternalChildGroups.Count < toIndex)
-                        toIndex = parameterGroups.InternalChildGroups.Count;
+                    var toIndex = i + parameterGroup.SplitColumnsNumber.Value;
+                    if (parameterGroup.InternalChildGroups.Count < toIndex)
+                        toIndex = parameterGroup.InternalChildGroups.Count;
                     var parameterGroupTmp = new XmlParameterGroup();
 
                     if (beginIndex == toIndex)
                     {
-                        parameterGroupTmp.Name = string.Format("{0} {1}", parameterGroups.Name, beginIndex);
-                        parameterGroupTmp.Tag = string.Format("{0}_{1}", parameterGroups.Tag, beginIndex);
+                        parameterGroupTmp.Name = string.Format("{0} {1}", parameterGroup.Name, beginIndex);
+                        parameterGroupTmp.Tag = string.Format("{0}_{1}", parameterGroup.Tag, beginIndex);
                     }
                     else
                     {
-                        parameterGroupTmp.Name = string.Format("{0} {1}-{2}", parameterGroups.Name, beginIndex, toIndex);
-                        parameterGroupTmp.Tag = string.Format("{0}_{1}_{2}", parameterGroups.Tag, beginIndex, toIndex);
+                        parameterGroupTmp.Name = string.Format("{0} {1}-{2}", parameterGroup.Name, beginIndex, toIndex);
+                        parameterGroupTmp.Tag = string.Format("{0}_{1}_{2}", parameterGroup.Tag, beginIndex, toIndex);
                     }
-                    parameterGroupTmp.Description = parameterGroups.Description + ' ' + '(' + parameterGroupTmp.Name + ')';
-                    parameterGroupTmp.GuiPluginName = parameterGroups.GuiPluginName;
-                    parameterGroupTmp.TableView = parameterGroups.TableView;
-                    parameterGroupTmp.InternalParentGroup = parameterGroups.InternalParentGroup;
-                    parameterGroupTmp.DisplayMode = parameterGroups.DisplayMode;
-                    parameterGroupTmp.IsRefreshing = parameterGroups.IsRefreshing;
-                    parameterGroupTmp.IsPrivateWriteAccess = parameterGroups.IsPrivateWriteAccess;
-                    parameterGroupTmp.FirmWareAvailabilityChecker = parameterGroups.FirmWareAvailabilityChecker;
-                    parameterGroupTmp.Address = parameterGroups.Address;
-                    parameterGroupTmp.Length = parameterGroups.Length;
-                    parameterGroupTmp.IsPrivateVisibleOnly = parameterGroups.IsPrivateVisibleOnly;
-                    parameterGroupTmp.SkipGlobalCommands = parameterGroups.SkipGlobalCommands;
-                    parameterGroupTmp.InternalCommands = parameterGroups.InternalCommands;
+                    parameterGroupTmp.Description = parameterGroup.Description + ' ' + '(' + parameterGroupTmp.Name + ')';
+                    parameterGroupTmp.GuiPluginName = parameterGroup.GuiPluginName;
+                    parameterGroupTmp.TableView = parameterGroup.TableView;
+                    parameterGroupTmp.InternalParentGroup = parameterGroup.InternalParentGroup;
+                    parameterGroupTmp.DisplayMode = parameterGroup.DisplayMode;
+                    parameterGroupTmp.IsRefreshing = parameterGroup.IsRefreshing;
+                    parameterGroupTmp.IsPrivateWriteAccess = parameterGroup.IsPrivateWriteAccess;
+                    parameterGroupTmp.FirmWareAvailabilityChecker = parameterGroup.FirmWareAvailabilityChecker;
+                    parameterGroupTmp.Address = parameterGroup.Address;
+                    parameterGroupTmp.Length = parameterGroup.Length;
+                    parameterGroupTmp.IsPrivateVisibleOnly = parameterGroup.IsPrivateVisibleOnly;
+                    parameterGroupTmp.SkipGlobalCommands = parameterGroup.SkipGlobalCommands;
+                    parameterGroupTmp.InternalCommands = parameterGroup.InternalCommands;
 
-                    for (var j = i; j < i + parameterGroups.SplitColumnsNumber.Value; j++)
+                    for (var j = i; j < i + parameterGroup.SplitColumnsNumber.Value; j++)
                     {
-                        if (parameterGroups.InternalChildGroups.Count > j)
-                            parameterGroupTmp.InternalChildGroups.Add(parameterGroups.InternalChildGroups[j]);
+                        if (parameterGroup.InternalChildGroups.Count > j)
+                            parameterGroupTmp.InternalChildGroups.Add(parameterGroup.InternalChildGroups[j]);
                     }
-                    parameterGroups.InternalParentGroup.InternalChildGroups.Insert(splitPosition, parameterGroupTmp);
+                    parameterGroup.InternalParentGroup.InternalChildGroups.Insert(splitPosition, parameterGroupTmp);
 
                     splitPosition++;
                 }
-                parameterGroups.InternalParentGroup.InternalChildGroups.Remove(parameterGroups);
+                parameterGroup.InternalParentGroup.InternalChildGroups.Remove(parameterGroup);
             }
             else
-                parameterGroups.InternalChildGroups.ToList().ForEach(SplitColumnTableGuiNodeIfRequired);
+                parameterGroup.InternalChildGroups.ToList().ForEach(SplitColumnTableGuiNodeIfRequired);
         }
 
         private static void SetFirmWareParameters(ModuleConfiguration configurationResult)
