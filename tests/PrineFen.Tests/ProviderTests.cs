@@ -27,7 +27,7 @@ namespace PrineFen.Tests
     /// XmlConfigurationsProvider.GetModuleLayout cannot be JIT-compiled on Linux (its catch calls
     /// IVisualController.ShowMessageBox with WPF types), so Parse below runs its steps in its order:
     /// the same reader settings and schema, the XmlConfigurationParser methods it dispatches to, then its
-    /// private finishing steps (Constants.cs:194-206) by reflection.
+    /// private finishing steps (XmlConfigurationsProvider.cs:194-206) by reflection.
     /// </summary>
     public class ProviderTests
     {
