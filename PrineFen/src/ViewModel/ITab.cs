@@ -10,7 +10,7 @@ namespace PrineFen.ViewModel
         /// <summary>
         /// Акцент (применяется, при поиске)
         /// </summary>
-        bool IsАccented { get; set; }
+        bool IsAccented { get; set; }
 
         /// <summary>
         /// Признак "Выбран"

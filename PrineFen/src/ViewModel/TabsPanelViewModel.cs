@@ -223,7 +223,7 @@ namespace PrineFen.ViewModel
                 {
                     if (configurationInfo.Name == editor.Model.ModuleConfiguration.ModuleInfo.Name)
                     {
-                        editor.IsАccented = true;
+                        editor.IsAccented = true;
                     }
                 }
             }
@@ -233,7 +233,7 @@ namespace PrineFen.ViewModel
         {
             foreach (var item in Tabs)
             {
-                item.IsАccented = false;
+                item.IsAccented = false;
             }
         }
 

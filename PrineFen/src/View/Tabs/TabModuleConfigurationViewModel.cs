@@ -62,7 +62,7 @@ namespace PrineFen.View.Tabs
         }
 
         private bool isAccented;
-        public bool IsАccented
+        public bool IsAccented
         {
             get => isAccented;
             set

@@ -55,7 +55,7 @@ namespace PrineFen.View.Tabs
         }
 
         private bool _isAccented;
-        public bool IsАccented
+        public bool IsAccented
         {
             get => _isAccented;
             set
